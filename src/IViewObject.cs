@@ -1,0 +1,17 @@
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+
+namespace Tesneha
+{
+    /// <summary>
+    /// Ein Viewobjekt - Jedes einzelne Gamemenü etc. wird als Viewobjekt in der Datenspeicherung gehalten
+    /// </summary>
+    public interface IViewObject
+    {
+        /// <summary>
+        /// "F¤rkerlback" für ein erneubares Zeichnen
+        /// </summary>
+        /// <param name="spriteBatch"></param>
+        void Draw(SpriteBatch spriteBatch);
+    }
+}
