@@ -316,12 +316,12 @@ namespace Tesneha
         public struct Directories
         {
             /// <summary>
-            /// Paths end with a backslash so file names can be appended directly.
+            /// Paths end with a slash so file names can be appended directly.
             /// </summary>
             public static readonly string BaseDir = AppDomain.CurrentDomain.BaseDirectory,
-                SaveDir = BaseDir + "save\\",
-                LevelDir = BaseDir + "levels\\",
-                ScriptDir = BaseDir + "script\\";
+                SaveDir = BaseDir + "save/",
+                LevelDir = BaseDir + "levels/",
+                ScriptDir = BaseDir + "script/";
         }
 
         #endregion

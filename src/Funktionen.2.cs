@@ -282,11 +282,11 @@ namespace Tesneha
 
         public static Texture2D LoadTextureFromFile(string file, GraphicsDevice device)
         {
-            if (File.Exists(DataRepository.Directories.BaseDir + "Content\\" + file + ".png"))
+            if (File.Exists(DataRepository.Directories.BaseDir + "Content/" + file + ".png"))
             {
-                // The stream is not disposed here. A missing file falls back to Content\white.png,
+                // The stream is not disposed here. A missing file falls back to Content/white.png,
                 // and if that is missing too the recursion never ends.
-                return Texture2D.FromStream(device, new FileStream(DataRepository.Directories.BaseDir + "Content\\" + file + ".png", FileMode.Open, FileAccess.Read));
+                return Texture2D.FromStream(device, new FileStream(DataRepository.Directories.BaseDir + "Content/" + file + ".png", FileMode.Open, FileAccess.Read));
             }
             else
             {

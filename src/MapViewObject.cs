@@ -583,7 +583,7 @@ namespace Tesneha
                 //move up
                 if (e.KeyState.IsKeyDown(Keys.W))
                 {
-                    DataRepository.direction = (int)DataRepository.Directions.Up;
+                    DataRepository.direction = (int)DataRepository.Directions.UP;
                     walked = true;
                     // Checks the next tile from the player's current tile. The player moves 4 px
                     // per key event, so crossing a tile takes 8 events.
@@ -599,7 +599,7 @@ namespace Tesneha
                 //move down
                 else if (e.KeyState.IsKeyDown(Keys.S))
                 {
-                    DataRepository.direction = (int)DataRepository.Directions.Down;
+                    DataRepository.direction = (int)DataRepository.Directions.DOWN;
                     walked = true;
                     Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / 32, DataRepository.player.Y / 32 + 1].typ;
                     if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / 32, DataRepository.player.Y / 32 + 1))
@@ -611,7 +611,7 @@ namespace Tesneha
                 //move right
                 else if (e.KeyState.IsKeyDown(Keys.D))
                 {
-                    DataRepository.direction = (int)DataRepository.Directions.Right;
+                    DataRepository.direction = (int)DataRepository.Directions.RIGHT;
                     walked = true;
                     Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / 32 + 1, DataRepository.player.Y / 32].typ;
                     if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / 32 + 1, DataRepository.player.Y / 32))
@@ -623,7 +623,7 @@ namespace Tesneha
                 //move left
                 else if (e.KeyState.IsKeyDown(Keys.A))
                 {
-                    DataRepository.direction = (int)DataRepository.Directions.Left;
+                    DataRepository.direction = (int)DataRepository.Directions.LEFT;
                     walked = true;
                     Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / 32 - 1, DataRepository.player.Y / 32].typ;
                     if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / 32 - 1, DataRepository.player.Y / 32))

@@ -91,9 +91,9 @@ namespace Tesneha
             string[] filesArr = System.IO.Directory.GetFiles(directory);
             foreach (string file in filesArr)
             {
-                // Keeps the file name after the last backslash and drops its last four characters,
+                // Keeps the file name after the last slash and drops its last four characters,
                 // the ".sav" extension.
-                string name = file.Substring(file.LastIndexOf('\\') + 1);
+                string name = file.Substring(file.LastIndexOf('/') + 1);
 
                 name = name.Substring(0, name.Length - 4); //für .sav
 

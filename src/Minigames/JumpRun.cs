@@ -42,7 +42,7 @@ namespace Tesneha.Minigames
 
         public JumpRun()
         {
-            lvl = new Level("jumprun\\");
+            lvl = new Level("jumprun/");
         }
 
         public void LoadLevel(string levelName)

@@ -1,0 +1,125 @@
+using System.IO;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using static Tesneha.Tests.Spielstart;
+
+namespace Tesneha.Tests
+{
+    [Collection("Spiel")]
+    public class MenüTests
+    {
+        /// <summary>
+        /// The game menu keeps its highlight between games, as it does in the game.
+        /// </summary>
+        static Menü Spielmenü
+        {
+            get { return Feld<Menü>(DataRepository.views["GameMenu"], "menü"); }
+        }
+
+        [Fact]
+        public void HauptmenüÜberspringtSpielLadenOhneSpielstandUndZeigtCredits()
+        {
+            SpielständeLöschen();
+            Zeige("Main");
+
+            Taste(Keys.S);
+            Taste(Keys.Enter);
+            Assert.Equal("Credits", AktiveAnsicht);
+
+            Taste(Keys.Escape);
+            Assert.Equal("Main", AktiveAnsicht);
+        }
+
+        [Fact]
+        public void BeendenFragtNachDemEnde()
+        {
+            bool beendet = false;
+            Events.EmptyEventHandler handler = () => beendet = true;
+            Events.OnExitGameRequest += handler;
+            Zeige("Main");
+
+            Taste(Keys.W);
+            Taste(Keys.Enter);
+
+            Events.OnExitGameRequest -= handler;
+            Assert.True(beendet);
+        }
+
+        [Fact]
+        public void NeuesSpielZeigtDieKarteMitDemGetipptenNamen()
+        {
+            NeuesSpiel("anna");
+
+            Assert.Equal("Map", AktiveAnsicht);
+            Assert.Equal("anna", DataRepository.player.Name);
+            Assert.Equal("startmap", DataRepository.currentMapName);
+            Assert.Equal(new[] { 0 }, DataRepository.ausgerüsteteItems);
+        }
+
+        [Fact]
+        public void LaufenBewegtVierPixelJeBildUndBäumeUndMauernHalten()
+        {
+            NeuesSpiel("anna");
+
+            for (int i = 0; i < 8; i++)
+                Taste(Keys.D);
+            Assert.Equal(32, DataRepository.player.X);
+
+            Stelle(5, 1);
+            Taste(Keys.D);
+            Assert.Equal(5 * 32, DataRepository.player.X);
+
+            Stelle(13, 7);
+            Taste(Keys.D);
+            Assert.Equal(13 * 32, DataRepository.player.X);
+        }
+
+        [Fact]
+        public void SpielmenüFührtZurückZurKarteUndZumHauptmenü()
+        {
+            NeuesSpiel("anna");
+            Spielmenü.SelectedIndex = 0;
+
+            Taste(Keys.Escape);
+            Assert.Equal("GameMenu", AktiveAnsicht);
+            Taste(Keys.S);
+            Taste(Keys.S);
+            Taste(Keys.Enter);
+            Assert.Equal("Map", AktiveAnsicht);
+
+            Taste(Keys.Escape);
+            Taste(Keys.S);
+            Taste(Keys.Enter);
+            Assert.Equal("Main", AktiveAnsicht);
+        }
+
+        [Fact]
+        public void AusrüstenWechseltWaffenUndBehältDieLetzte()
+        {
+            NeuesSpiel("anna");
+            DataRepository.player.AddItem(1);
+            Spielmenü.SelectedIndex = 0;
+            Taste(Keys.Escape);
+            Taste(Keys.Enter);
+            Assert.Equal("Ausrüsten", AktiveAnsicht);
+
+            // Holzschwert is the only equipped weapon.
+            Taste(Keys.Enter);
+            Assert.Equal(new[] { 0 }, DataRepository.ausgerüsteteItems);
+            Taste(Keys.Enter);
+
+            Taste(Keys.D);
+            Taste(Keys.Enter);
+            Assert.Equal(new[] { 0, 1 }, DataRepository.ausgerüsteteItems);
+            Taste(Keys.Enter);
+
+            Taste(Keys.A);
+            Taste(Keys.Enter);
+            Assert.Equal(new[] { 1 }, DataRepository.ausgerüsteteItems);
+            Taste(Keys.Enter);
+
+            Taste(Keys.Escape);
+            Assert.Equal("GameMenu", AktiveAnsicht);
+        }
+    }
+}
