@@ -212,6 +212,10 @@ namespace Tesneha
                     DataRepository.player.Y = jrPort.y * 32;
                     NPCInteract("Level geschafft!");
                 }
+                // The player's tile, as a key press sets it, so the first frame after a load or the
+                // minigame shows the player's surroundings.
+                middleX = Funktionen.GetMiddleX();
+                middleY = Funktionen.GetMiddleY();
             }
         }
 

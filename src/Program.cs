@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
@@ -87,6 +88,8 @@ namespace Tesneha
 
             Events.OnViewChangeRequest += OnViewChangeRequest;
             Events.OnStoreRequest += OnStoreRequest;
+            Events.OnFileSaveRequest += OnFileSaveRequest;
+            Events.OnFileLoadRequest += OnFileLoadRequest;
             Events.OnScriptExecRequest += e => Funktionen.ExecScript(e.Script, device);
         }
 
@@ -112,6 +115,58 @@ namespace Tesneha
         {
             ((Store)DataRepository.views["Store"]).Items = e.Items;
             DataRepository.views.SetViewAsActive("Store");
+        }
+
+        /// <summary>
+        /// Ein Spielstand ist eine Textdatei mit einem Wert je Zeile; danach folgen die Blöcke, die
+        /// Skripte hinzugefügt haben, je Zeile "x,y,map,data".
+        /// </summary>
+        private static void OnFileSaveRequest(Events.FileRequestEventArgs e)
+        {
+            DataRepository.Player p = DataRepository.player;
+            IList<string> zeilen = new List<string> {
+                p.X.ToString(), p.Y.ToString(), p.Leben.ToString(), p.Magiepunkte.ToString(), p.Level.ToString(), p.Gold.ToString(), p.Name,
+                p.EXP.ToString(), p.SkillPoints.ToString(), p.AttackTimeout.ToString(CultureInfo.InvariantCulture),
+                string.Join(",", p.GetItems()), string.Join(",", p.OpenChests), DataRepository.currentMapName, string.Join(",", DataRepository.ausgerüsteteItems) };
+
+            foreach (DataRepository.NewBlock b in DataRepository.newBlocks)
+                zeilen.Add(b.X + "," + b.Y + "," + b.MapName + "," + b.Data);
+
+            File.WriteAllLines(DataRepository.Directories.SaveDir + e.FileName + ".sav", zeilen);
+        }
+
+        private static void OnFileLoadRequest(Events.FileRequestEventArgs e)
+        {
+            string[] z = File.ReadAllLines(DataRepository.Directories.SaveDir + e.FileName + ".sav");
+
+            // The constructor sets level and EXP without the setters' side effects.
+            DataRepository.Player p = new DataRepository.Player(int.Parse(z[0]), int.Parse(z[1]), int.Parse(z[4]), int.Parse(z[5]), z[6],
+                int.Parse(z[7]), int.Parse(z[3]), double.Parse(z[9], CultureInfo.InvariantCulture), int.Parse(z[8]));
+            p.Leben = int.Parse(z[2]);
+            foreach (int item in Zahlen(z[10]))
+                p.AddItem(item);
+            foreach (int chest in Zahlen(z[11]))
+                p.OpenChest(chest);
+            DataRepository.player = p;
+
+            if (!e.LoadMap)
+                return;
+
+            DataRepository.currentMapName = z[12];
+            DataRepository.ausgerüsteteItems = Zahlen(z[13]);
+            DataRepository.newBlocks = new List<DataRepository.NewBlock>();
+            for (int i = 14; i < z.Length; i++)
+            {
+                string[] b = z[i].Split(new[] { ',' }, 4);
+                DataRepository.newBlocks.Add(new DataRepository.NewBlock(b[2], b[3], int.Parse(b[0]), int.Parse(b[1])));
+            }
+            DataRepository.level.Load(DataRepository.currentMapName);
+            DataRepository.einheiten.Clear();
+        }
+
+        private static IList<int> Zahlen(string zeile)
+        {
+            return zeile.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
         }
 
         protected override void Update(GameTime gameTime)

@@ -54,6 +54,7 @@ namespace Tesneha.Tests
             Assert.Equal("anna", DataRepository.player.Name);
             Assert.Equal("startmap", DataRepository.currentMapName);
             Assert.Equal(new[] { 0 }, DataRepository.ausgerüsteteItems);
+            Assert.True(File.Exists(DataRepository.Directories.SaveDir + "anna.sav"));
         }
 
         [Fact]
