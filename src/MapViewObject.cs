@@ -211,6 +211,9 @@ namespace Tesneha
                     DataRepository.player.X = jrPort.x * 32;
                     DataRepository.player.Y = jrPort.y * 32;
                     NPCInteract("Level geschafft!");
+                    // The minigame reads the keyboard itself, so the run key may still be held: the
+                    // text waits for its release, as every text does.
+                    DataRepository.keyWasUp = false;
                 }
                 // The player's tile, as a key press sets it, so the first frame after a load or the
                 // minigame shows the player's surroundings.

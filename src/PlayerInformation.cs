@@ -13,10 +13,10 @@ namespace Tesneha
 
         public PlayerInformation(int x, int y, int width, int height, bool highlightLowLife)
         {
-            // The highlightLowLife argument is not passed on, so this box uses the Textbox default
-            // of no highlighting.
+            // highlightLowLife is handed on to the Textbox, which highlights the life line when it
+            // is low.
             textbox = new Textbox(x, y, width, height, new string[] {"MP: %mp%/%maxmp%", "Leben: %leben%/%maxleben%", "Gold: %gold%",
-                                                                     "EXP: %exp%", "Level: %level%", "Skill:  %skill%", "Name: %name%" });
+                                                                     "EXP: %exp%", "Level: %level%", "Skill:  %skill%", "Name: %name%" }, highlightLowLife);
         }
 
         public void Draw(SpriteBatch spriteBatch)

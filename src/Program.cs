@@ -58,6 +58,9 @@ namespace Tesneha
         /// </summary>
         public static void Einrichten(GraphicsDevice device)
         {
+            // Level.Load liest Kommazahlen in deutscher Schreibweise
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture;
             DataRepository.windowWidth = GraphicsDeviceManager.DefaultBackBufferWidth;
             DataRepository.windowHeight = GraphicsDeviceManager.DefaultBackBufferHeight;
             DataRepository.clientRect = new Rectangle(0, 0, DataRepository.windowWidth, DataRepository.windowHeight);
@@ -99,6 +102,7 @@ namespace Tesneha
             switch (e.NewViewID)
             {
                 case "Main":
+                    ((Map)DataRepository.views["Map"]).DisactivateGameover();
                     DataRepository.views.SetView(new Hauptmenü(e.NewViewID));
                     break;
                 case "LoadGame":
