@@ -98,12 +98,16 @@ namespace Tesneha
 
         private static void OnViewChangeRequest(Events.ViewChangeRequestEventArgs e)
         {
-            // These views read what they show when they are built, so they are built anew.
+            // These views read what they show when they are built, or keep what was typed, so they
+            // are built anew.
             switch (e.NewViewID)
             {
                 case "Main":
                     ((Map)DataRepository.views["Map"]).DisactivateGameover();
                     DataRepository.views.SetView(new Hauptmenü(e.NewViewID));
+                    break;
+                case "NewGame":
+                    DataRepository.views.SetView(new NeuesSpiel(e.NewViewID));
                     break;
                 case "LoadGame":
                     DataRepository.views.SetView(new SpielLaden(e.NewViewID));

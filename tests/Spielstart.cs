@@ -62,15 +62,12 @@ namespace Tesneha.Tests
         }
 
         /// <summary>
-        /// "Neues Spiel" im Hauptmenü, dann der Name und Enter. The name field keeps what was
-        /// typed before, so it is cleared first.
+        /// "Neues Spiel" im Hauptmenü, dann der Name und Enter.
         /// </summary>
         public static void NeuesSpiel(string name)
         {
             Zeige("Main");
             Taste(Keys.Enter);
-            for (int i = 0; i < 10; i++)
-                Taste(Keys.Back);
             foreach (char c in name.ToUpper())
                 Taste((Keys)c);
             Taste(Keys.Enter);
