@@ -8,14 +8,6 @@ namespace Tesneha.Tests
     [Collection("Spiel")]
     public class MenüTests
     {
-        /// <summary>
-        /// The game menu keeps its highlight between games, as it does in the game.
-        /// </summary>
-        static Menü Spielmenü
-        {
-            get { return Feld<Menü>(DataRepository.views["GameMenu"], "menü"); }
-        }
-
         [Fact]
         public void HauptmenüÜberspringtSpielLadenOhneSpielstandUndZeigtCredits()
         {

@@ -102,7 +102,7 @@ namespace Tesneha.Tests
         {
             NeuesSpiel("carla");
             DataRepository.player.Gold = 99;
-            Feld<Menü>(DataRepository.views["GameMenu"], "menü").SelectedIndex = 0;
+            Spielmenü.SelectedIndex = 0;
 
             Taste(Keys.Escape);
             Taste(Keys.S);

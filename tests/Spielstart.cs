@@ -90,6 +90,14 @@ namespace Tesneha.Tests
         }
 
         /// <summary>
+        /// The game menu keeps its highlight between games, as it does in the game.
+        /// </summary>
+        public static Menü Spielmenü
+        {
+            get { return Feld<Menü>(DataRepository.views["GameMenu"], "menü"); }
+        }
+
+        /// <summary>
         /// Die Zeile, die die Karte unter sich für NPCs und Texte zeigt.
         /// </summary>
         public static string NpcText

@@ -213,7 +213,7 @@ namespace Tesneha.Tests
             NeuesSpiel("anna");
             // What Map.Draw sets when life reaches zero.
             typeof(Map).GetField("gameover", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DataRepository.views["Map"], true);
-            Feld<Menü>(DataRepository.views["GameMenu"], "menü").SelectedIndex = 0;
+            Spielmenü.SelectedIndex = 0;
 
             Taste(Keys.Escape);
             Taste(Keys.Space);
