@@ -369,7 +369,9 @@ namespace Tesneha
             {
                 line = line.Substring(8);
                 line = line.Substring(0, line.Length - 2);
+                DataRepository.currentMapName = line;
                 DataRepository.level.Load(line);
+                DataRepository.einheiten.Clear();
             }
             else if (line.StartsWith("AddGold"))
             {

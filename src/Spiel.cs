@@ -166,6 +166,8 @@ namespace Tesneha
             // Order matters: the equipped list is reset before the player is created, and the
             // first of the new player's items is equipped, which needs at least one item.
             DataRepository.ausgerüsteteItems = new List<int>();
+            DataRepository.newBlocks.Clear();
+            DataRepository.einheiten.Clear();
             DataRepository.currentMapName = "startmap";
             DataRepository.level.Load(DataRepository.currentMapName);
             DataRepository.player = Funktionen.NewPlayer;

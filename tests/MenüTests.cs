@@ -40,6 +40,10 @@ namespace Tesneha.Tests
         [Fact]
         public void NeuesSpielZeigtDieKarteMitDemGetipptenNamen()
         {
+            // A game before it leaves an added block and an enemy behind.
+            NeuesSpiel("dora");
+            DataRepository.level.AddBlock("startmap", "chest:8:40:1", 1, 0);
+            DataRepository.einheiten.Add(Einheiten.einheiten[0]);
             NeuesSpiel("anna");
 
             Assert.Equal("Map", AktiveAnsicht);
@@ -47,6 +51,9 @@ namespace Tesneha.Tests
             Assert.Equal("startmap", DataRepository.currentMapName);
             Assert.Equal(new[] { 0 }, DataRepository.ausgerüsteteItems);
             Assert.True(File.Exists(DataRepository.Directories.SaveDir + "anna.sav"));
+            Assert.Empty(DataRepository.newBlocks);
+            Assert.Empty(DataRepository.einheiten);
+            Assert.NotEqual(Level.Feld.Typ.Chest, DataRepository.level[1, 0].typ);
         }
 
         [Fact]

@@ -32,7 +32,6 @@ namespace Tesneha.Tests
             DataRepository.player.AddItem(2);
             DataRepository.player.OpenChest(1);
             DataRepository.ausgerüsteteItems.Add(2);
-            DataRepository.newBlocks.Clear();
             DataRepository.level.AddBlock("startmap", "chest:9:5", 0, 1);
             Speichern("rundreise");
 
@@ -54,7 +53,6 @@ namespace Tesneha.Tests
             Assert.Equal(30, DataRepository.level.Width);
             Assert.Equal(Level.Feld.Typ.Chest, DataRepository.level[0, 1].typ);
             Assert.Empty(DataRepository.einheiten);
-            DataRepository.newBlocks.Clear();
         }
 
         [Fact]

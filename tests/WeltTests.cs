@@ -239,7 +239,7 @@ namespace Tesneha.Tests
         public void SkriptBefehleOhneGrafik()
         {
             NeuesSpiel("anna");
-            DataRepository.newBlocks.Clear();
+            Gegner(1, 1);
 
             Events.RaiseOnScriptExecRequestEvent(new Events.ScriptExecRequestEventArgs(
                 "// Kommentar\nSetPlayerPos(3,4)\nAddGold(7)\nAddItem(2)\nAddItem(\"Portalstein\")\nAddBlock(\"chest:7:11\",\"wald\",3,3)\nSetMap(\"wald\")\nText(\"Hallo\")\nUnbekannt(1)"));
@@ -249,9 +249,10 @@ namespace Tesneha.Tests
             Assert.Equal(new[] { 0, 2, 32 }, DataRepository.player.GetItems());
             Assert.Equal(20, DataRepository.level.Width);
             Assert.Equal(11, DataRepository.level[3, 3].chest.Gold);
+            Assert.Equal("wald", DataRepository.currentMapName);
+            Assert.Empty(DataRepository.einheiten);
             Assert.Equal("Hallo", NpcText);
             Taste(Keys.Space);
-            DataRepository.newBlocks.Clear();
         }
     }
 }
