@@ -70,10 +70,10 @@ namespace Tesneha
 
             //zeichne Items
             IList<int> playeritems;
-            // The equipped list is used directly, not copied, so the type filter below removes
-            // entries from DataRepository.ausgerüsteteItems itself.
+            // Both lists are copied, so the type filter below never changes the player's items or
+            // DataRepository.ausgerüsteteItems.
             if (nurAusgerüstet)
-                playeritems = DataRepository.ausgerüsteteItems;
+                playeritems = new List<int>(DataRepository.ausgerüsteteItems);
             else
                 playeritems = new List<int>(DataRepository.player.GetItems());
 
@@ -283,7 +283,8 @@ namespace Tesneha
             else if (e.KeyState.IsKeyDown(Keys.Enter))
             {
                 DataRepository.keyWasUp = false;
-                if (scrollThrough && OnMenuItemSelected != null)
+                // An empty list, or an empty or shorter row, has no item under the highlight.
+                if (scrollThrough && OnMenuItemSelected != null && 0 <= selectedX && selectedX < this.Texte[selectedY].Length)
                     OnMenuItemSelected(new MenuItemSelectedEventArgs(selectedX, selectedY, this.Texte[selectedY][selectedX].Name));
             }
         }
@@ -308,7 +309,7 @@ namespace Tesneha
                     itemCount = new Dictionary<Items.IItem, int>();
                     IList<int> playeritems;
                     if (nurAusgerüstet)
-                        playeritems = DataRepository.ausgerüsteteItems;
+                        playeritems = new List<int>(DataRepository.ausgerüsteteItems);
                     else
                     {
                         // Copies the player's items so the type filter below never changes the

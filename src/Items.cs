@@ -23,23 +23,22 @@ namespace Tesneha
         public class Waffe : IItem
         {
             /// <summary>
-            /// A non-Waffe argument makes the cast throw instead of returning false.
+            /// Another item type or null is never equal to a weapon.
             /// </summary>
             public override bool Equals(object obj)
             {
-                if (this == (Items.Waffe)obj)
+                if (obj is Items.Waffe && this == (Items.Waffe)obj)
                     return true;
                 else
                     return false;
             }
 
             /// <summary>
-            /// The hash is based on identity while equality compares values, so equal weapons can
-            /// hash differently in dictionaries.
+            /// Equal weapons have equal names, so they hash alike in dictionaries.
             /// </summary>
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return Name.GetHashCode();
             }
             
             public enum Waffentyp { OneUse, HiddenUse, MultipleUse }
@@ -121,11 +120,12 @@ namespace Tesneha
             }
 
             /// <summary>
-            /// Compares values, not IDs or prices. It dereferences both operands, so comparing with
-            /// null throws, and that includes the != operator.
+            /// Compares values, not IDs or prices. Null equals only null.
             /// </summary>
             public static bool operator ==(Waffe a, Waffe b)
             {
+                if ((object)a == null || (object)b == null)
+                    return (object)a == (object)b;
                 if (a.Name == b.Name
                     && a.Angriffstyp == b.Angriffstyp
                     && a.Level == b.Level

@@ -86,7 +86,7 @@ namespace Tesneha
 
             // %gold% is a placeholder inside the textbox text.
             viewObjects.Add(new Textbox(0, 0, 128, 48, new string[] { "Gold: %gold%" }));
-            this.itemInformation = new Textbox(DataRepository.windowWidth - 160, 48, 160, DataRepository.windowWidth - 48, new string[] { "Preis", "Attacke:", "  MP", "  Stärke", "  Angriffe", "  Reichweite" });
+            this.itemInformation = new Textbox(DataRepository.windowWidth - 160, 48, 160, DataRepository.windowHeight - 48, new string[] { "Preis", "Attacke:", "  MP", "  Stärke", "  Angriffe", "  Reichweite" });
             this.additionalText = new Textbox(0, DataRepository.windowHeight - 48, DataRepository.windowWidth - 160, 48, new string[] { "" });
 
             
@@ -224,6 +224,8 @@ namespace Tesneha
                 itemInformation.Texte[1] = "keine weitere";
                 itemInformation.Texte[2] = "Information";
                 itemInformation.Texte[3] = "verfügbar";
+                itemInformation.Texte[4] = "";
+                itemInformation.Texte[5] = "";
             }
 
             foreach (IViewObject viewObject in viewObjects)

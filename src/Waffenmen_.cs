@@ -18,8 +18,8 @@ namespace Tesneha
             get { return selectedIndex; }
             set
             {
-                // Range is checked against the current list, so the list must not shrink below the
-                // selected index between redraws.
+                // Range is checked against the current list; Draw moves the selection back onto a
+                // list that shrank.
                 if (0 <= value && value < texte.Length)
                     selectedIndex = value;
                 else
@@ -112,6 +112,8 @@ namespace Tesneha
             // the menu.
             String txt = Funktionen.ReplaceVars("%waffen%");
             this.texte = txt.Split('\n');
+            if (selectedIndex >= texte.Length)
+                selectedIndex = texte.Length - 1;
 
             spriteBatch.Draw(Funktionen.GetTextureByName("menuback"), new Rectangle(x + 3, y + 3, width - 6, height - 6), Color.White);
             spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(x, y, 16, 16), Color.White);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -120,6 +121,33 @@ namespace Tesneha.Tests
 
             Taste(Keys.Escape);
             Assert.Equal("GameMenu", AktiveAnsicht);
+
+            // Without a weapon the list has no item to choose.
+            DataRepository.player.RemoveItem(0);
+            DataRepository.player.RemoveItem(1);
+            DataRepository.player.AddItem(32);
+            Taste(Keys.Enter);
+            Taste(Keys.Enter);
+            Assert.Equal(new[] { 1 }, DataRepository.ausgerüsteteItems);
+
+            // The type filter of a list of the equipped items leaves the equipment as it is.
+            DataRepository.views.DisactivateAll();
+            DataRepository.ausgerüsteteItems = new List<int> { 32, 1 };
+            BesitzMenü ausgerüstet = new BesitzMenü(0, 0, 800, 168, 3, true, true, Items.Itemtyp.Waffe) { ScrollThrough = true };
+            Taste(Keys.D);
+            ausgerüstet.ScrollThrough = false;
+            Assert.Equal(new[] { 32, 1 }, DataRepository.ausgerüsteteItems);
+        }
+
+        [Fact]
+        public void WaffenGleichenNurWaffen()
+        {
+            Items.Waffe schwert = (Items.Waffe)Items.GetItemByID(0);
+
+            Assert.False(schwert.Equals(Items.GetItemByID(32)));
+            Assert.False(schwert.Equals(null));
+            Assert.False(schwert == null);
+            Assert.True(null != schwert);
         }
     }
 }
