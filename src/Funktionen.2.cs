@@ -412,9 +412,9 @@ namespace Tesneha
 
         public static void ExecScript(string script, GraphicsDevice device)
         {
-            // Splits only on newline, so text with CRLF keeps a trailing carriage return, which
-            // breaks the fixed end cuts.
-            string[] lines = script.Split(new char[] { '\n' });
+            // Splits on CRLF and on newline, so no line keeps a carriage return that would break
+            // the fixed end cuts.
+            string[] lines = script.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
             foreach (string line in lines)
             {
                 ExecScriptLine(line, device);
@@ -423,12 +423,13 @@ namespace Tesneha
 
         public static void ExecScriptFile(string scriptFilePath, GraphicsDevice device)
         {
-            StreamReader sr = new StreamReader(scriptFilePath, Encoding.Default);
-            while(!sr.EndOfStream)
+            using (StreamReader sr = new StreamReader(scriptFilePath, Encoding.Default))
             {
-                ExecScriptLine(sr.ReadLine(), device);
+                while(!sr.EndOfStream)
+                {
+                    ExecScriptLine(sr.ReadLine(), device);
+                }
             }
-            sr.Close();
         }
     }
 }

@@ -507,6 +507,7 @@ namespace Tesneha
         public void Start()
         {
             this.active = true;
+            this.tickTime = DateTime.Now;
             new System.Threading.Thread(Time).Start();
         }
 
@@ -518,8 +519,7 @@ namespace Tesneha
         public Timer(double timeout)
         {
             this.active = false;
-            // tickTime is set at construction, not at Start, so the first tick can come early if
-            // Start is called later.
+            // Start sets tickTime again, so the first tick comes a full timeout after Start.
             this.tickTime = DateTime.Now;
             this.timeout = timeout;
         }

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Ionic.Zip;
 using System.IO;
 using Microsoft.Xna.Framework;
+using System.Globalization;
 
 namespace Tesneha
 {
@@ -235,9 +236,9 @@ namespace Tesneha
                         spawn.LevelMin = Convert.ToInt32(_lineData[1]);
                         spawn.LevelMax = Convert.ToInt32(_lineData[2]);
                         spawn.SpawnCost = Convert.ToInt32(_lineData[3]);
-                        // The dot is replaced by a comma, so "1.5" is parsed correctly only under
-                        // a culture whose decimal separator is a comma.
-                        spawn.MovingSpeed = Convert.ToDouble(_lineData[4].Replace('.',','));
+                        // The dot is replaced by a comma, the decimal separator of the German
+                        // culture it is read in, so "1.5" and "1,5" both give 1.5.
+                        spawn.MovingSpeed = Convert.ToDouble(_lineData[4].Replace('.',','), CultureInfo.GetCultureInfo("de-DE"));
                     }
                 }
                 else
@@ -454,9 +455,9 @@ namespace Tesneha
 
                     break;
                 case "custom":
-                    // Data has the form exec:texture:solid:color:script. The script sits last but
-                    // is not joined again, so any ':' inside the script cuts it off.
-                    string[] arguments = data.data.Split(new[] { ':' }, StringSplitOptions.None);
+                    // Data has the form exec:texture:solid:color:script. The script sits last and
+                    // keeps any ':' inside it.
+                    string[] arguments = data.data.Split(new[] { ':' }, 5, StringSplitOptions.None);
                     Feld.Custom.ExecutionType execType;
 
                     // Unknown execution codes default to WalkOn.

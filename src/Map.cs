@@ -124,13 +124,14 @@ namespace Tesneha
             //Wenn nicht am Laufen
             if (!Active)
             {
-                //Wenn noch nicht gameover
-                if (!gameover)
+                //Wenn noch nicht gameover, oder die Taste vom Ende des Spiels noch gehalten wird
+                if (!gameover || !DataRepository.keyWasUp)
                     return;
 
-                //andernfalls zum Hauptmenü
+                //andernfalls zum Hauptmenü; die Taste wirkt dort erst nach dem Loslassen
+                DataRepository.keyWasUp = false;
                 Events.RaiseOnViewChangeRequestEvent(new Events.ViewChangeRequestEventArgs("Main"));
-                
+                return;
             }
 
             if (DataRepository.keyWasUp)
@@ -193,11 +194,19 @@ namespace Tesneha
                 {
                     gameOverTime = DateTime.Now;
                     gameover = true;
+                    // The view goes inactive as Disactivate does, but stays on screen, so the next
+                    // key press after a release leads to the main menu.
+                    this.active = false;
+                    DataRepository.keyWasUp = false;
                     map.Active = false;
                     timer.Stop();
                     waffen.ScrollThrough = false;
                     Events.RaiseOnMouseVisibilityChangeRequestEvent(new Events.MouseVisibilityChangeRequestEventArgs(false));
                 }
+
+                // While the minigame runs, game over and its picture wait for the map.
+                if (!this.gameover)
+                    return;
 
                 // Alpha rises by 85 per second: 1.5 s gives 127, and from 3 s on it reaches 255,
                 // fully opaque.

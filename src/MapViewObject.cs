@@ -566,12 +566,14 @@ namespace Tesneha
                     DataRepository.keyWasUp = false;
                     NPCInteract();
                 }
-                // Escape closes the dialogue without resetting currentNPCText or decision.
+                // Escape closes the dialogue and forgets its choice, so the next text does not
+                // lead back into it.
                 if (e.KeyState.IsKeyDown(Keys.Escape))
                 {
                     npcMenuActive = false;
                     npcTextActive = false;
                     npcMenü.ScrollThrough = false;
+                    decision = false;
                 }
             }
             //walking
@@ -799,7 +801,7 @@ namespace Tesneha
                                         DataRepository.player.Gold += temp.Gold;
                                         DataRepository.player.SkillPoints += temp.Skill;
                                     }
-                                    floatingTexts.Add(new FloatingText(relX*32 + x, relY*32+y - 64, leben.ToString(), Color.Red));
+                                    floatingTexts.Add(new FloatingText(relX*32 + this.x, relY*32+this.y - 64, leben.ToString(), Color.Red));
                                     DataRepository.einheiten[i] = temp;
                                 }
                             }
@@ -864,7 +866,7 @@ namespace Tesneha
                                         DataRepository.player.SkillPoints += temp.Skill;
                                     }
                                     DataRepository.einheiten[i] = temp;
-                                    floatingTexts.Add(new FloatingText(relX * 32 + x, relY * 32 + y - 64, leben.ToString(), Color.Red));
+                                    floatingTexts.Add(new FloatingText(relX * 32 + this.x, relY * 32 + this.y - 64, leben.ToString(), Color.Red));
                                     // One hit per click, on the first unit found.
                                     break;
                                 }

@@ -58,7 +58,7 @@ namespace Tesneha
         /// </summary>
         public static void Einrichten(GraphicsDevice device)
         {
-            // Level.Load liest Kommazahlen in deutscher Schreibweise
+            // Zahlen wie die Zeit bis zum nächsten Angriff erscheinen in deutscher Schreibweise
             CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
             CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture;
             DataRepository.windowWidth = GraphicsDeviceManager.DefaultBackBufferWidth;
@@ -203,13 +203,14 @@ namespace Tesneha
         }
 
         /// <summary>
-        /// Only the active view is drawn: SpielLaden requests a load while drawing.
+        /// Only the active view is drawn: SpielLaden requests a load while drawing. At game over no
+        /// view is active, and the map fades in the game-over picture.
         /// </summary>
         protected override void Draw(GameTime gameTime)
         {
             GraphicsDevice.Clear(DataRepository.background);
             spriteBatch.Begin();
-            DataRepository.views.ActiveView?.Draw(spriteBatch);
+            (DataRepository.views.ActiveView ?? DataRepository.views["Map"]).Draw(spriteBatch);
             spriteBatch.End();
             base.Draw(gameTime);
         }

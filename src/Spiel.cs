@@ -75,7 +75,8 @@ namespace Tesneha
             int height = (texte.Length * 24) + 32; //32 ist die größe eines items, 24 der Platz zwischen den Items
             height = height >= 160 ? height : 160;
 
-            // The computed height is passed in the width position, and 100 as the height.
+            // Menü takes the height before the width: the menu is 100 wide, beside the player
+            // information at x 100.
             menü = new Menü(0, 0, height, 100, texte, 0, true);
 
             this.viewObjects.Add(menü);

@@ -87,8 +87,8 @@ namespace Tesneha
             foreach (Keys k in e.KeyState.GetPressedKeys())
             {
                 String key = Enum.GetName(typeof(Keys), k);
-                // Backspace and Enter do not clear the key-up flag, so holding either one repeats
-                // it on every key-down event.
+                // Backspace does not clear the key-up flag, so holding it repeats it on every
+                // key-down event; Enter ends the input once until the key is released.
                 if (k == Keys.Back)
                 {
                     if (eingabe.Length > 0)
@@ -98,6 +98,7 @@ namespace Tesneha
                 }
                 else if (k == Keys.Enter)
                 {
+                    DataRepository.keyWasUp = false;
                     if (OnInputEnded != null)
                     {
                         OnInputEnded(new OnInputEndedEventArgs(eingabe));

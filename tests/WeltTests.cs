@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Reflection;
+using System.Threading;
 using Microsoft.Xna.Framework.Input;
 using Tesneha.Minigames;
 using Xunit;
@@ -82,6 +84,15 @@ namespace Tesneha.Tests
             Taste(Keys.S);
             Assert.Equal("Map", AktiveAnsicht);
             Assert.Equal(5 * 32 + 4, DataRepository.player.Y);
+
+            // Escape on an answer that goes on closes it, and the next text ends on its own.
+            Events.RaiseOnTextRequestEvent(new Events.TextRequestEventArgs("Frage{Ja{Gut.{Bis bald.{}}}Nein{Schade.}}"));
+            Taste(Keys.Space);
+            Taste(Keys.Enter);
+            Taste(Keys.Escape);
+            KlickAufFeld(5, 6);
+            Taste(Keys.Space);
+            Assert.Equal("", NpcText);
         }
 
         [Fact]
@@ -113,6 +124,14 @@ namespace Tesneha.Tests
             KlickAufFeld(19, 4);
             Assert.Equal(150, DataRepository.player.Gold);
             Assert.Equal(1, DataRepository.player.GetItemCount(32));
+
+            // A script keeps the ':' in it.
+            Events.RaiseOnScriptExecRequestEvent(new Events.ScriptExecRequestEventArgs(
+                "AddBlock(\"custom:C:kiste:true:Brown:Text(\"Achtung: Stufe\")\",\"startmap\",20,4)"));
+            DataRepository.level.Load("startmap");
+            KlickAufFeld(20, 4);
+            Assert.Equal("Achtung: Stufe", NpcText);
+            Taste(Keys.Space);
         }
 
         [Fact]
@@ -164,6 +183,20 @@ namespace Tesneha.Tests
         }
 
         [Fact]
+        public void RegenerationWartetNachDemStartEinenVollenTakt()
+        {
+            Timer takt = new Timer(1);
+            int ticks = 0;
+            takt.OnTick += () => ticks++;
+
+            Thread.Sleep(1100);
+            takt.Start();
+            Thread.Sleep(400);
+            takt.Stop();
+            Assert.Equal(0, ticks);
+        }
+
+        [Fact]
         public void GegnerStirbtDurchKlicksUndGibtEXPUndGold()
         {
             NeuesSpiel("anna");
@@ -211,12 +244,16 @@ namespace Tesneha.Tests
         public void NachDemGameOverLäuftEinNeuesSpielNormal()
         {
             NeuesSpiel("anna");
-            // What Map.Draw sets when life reaches zero.
+            // What Map.Draw sets when life reaches zero: the map stays on screen, inactive.
             typeof(Map).GetField("gameover", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DataRepository.views["Map"], true);
-            Spielmenü.SelectedIndex = 0;
+            typeof(Map).GetField("active", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DataRepository.views["Map"], false);
+            DataRepository.keyWasUp = false;
 
+            // The key held when life ran out leads nowhere; the next one leads to the main menu.
+            Spiel.Eingeben(new KeyboardState(Keys.W), new MouseState());
+            Assert.Null(DataRepository.views.ActiveView);
+            Spiel.Eingeben(new KeyboardState(), new MouseState());
             Taste(Keys.Escape);
-            Taste(Keys.Space);
             Assert.Equal("Main", AktiveAnsicht);
 
             NeuesSpiel("bert");
@@ -227,7 +264,10 @@ namespace Tesneha.Tests
         [Fact]
         public void LevelKopfLiestSpawnUndGeschwindigkeit()
         {
+            // The header reads alike whatever culture the system has.
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             DataRepository.level.Load("startmap");
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture;
             Level.SpawnType spawn = DataRepository.level.Spawn;
             Assert.Equal((true, 1, 2, 100, 0.05), (spawn.Spawn, spawn.LevelMin, spawn.LevelMax, spawn.SpawnCost, spawn.MovingSpeed));
 
@@ -253,6 +293,9 @@ namespace Tesneha.Tests
             Assert.Empty(DataRepository.einheiten);
             Assert.Equal("Hallo", NpcText);
             Taste(Keys.Space);
+
+            Events.RaiseOnScriptExecRequestEvent(new Events.ScriptExecRequestEventArgs("AddGold(3)\r\nAddGold(4)"));
+            Assert.Equal(114, DataRepository.player.Gold);
         }
     }
 }
