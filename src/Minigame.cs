@@ -9,7 +9,7 @@ namespace Tesneha
 {
     /// <summary>
     /// Hosts one minigame at a time; only the JumpRun type creates a game, so activating with
-    /// Labyrinth leaves the previous minigame in place.
+    /// Labyrinth leaves the previous minigame in place, and without one the host stays inactive.
     /// </summary>
     public class Minigame : IViewObject
     {
@@ -50,6 +50,8 @@ namespace Tesneha
                     minigame.Activate();
                     break;
             }
+            if (minigame == null)
+                this.active = false;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Reflection;
 using System.Threading;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Tesneha.Minigames;
 using Xunit;
@@ -180,6 +181,29 @@ namespace Tesneha.Tests
             update.Invoke(spiel, null);
             Assert.True(Feld<double>(spiel, "playerY") > 4 * 32);
             spiel.Disactivate();
+
+            // The next level starts with the switches up and its goal not yet drawn, though the
+            // last one ended with the player on its goal.
+            bool ziel = false;
+            spiel.OnFinalReached += e => ziel = true;
+            typeof(JumpRun).GetField("finalRect", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(spiel, new Rectangle(160, 96, 64, 128));
+            typeof(JumpRun).GetField("playerRect", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(spiel, new Rectangle(160, 96, 32, 64));
+            spiel.LoadLevel("sprung");
+            spiel.Activate();
+            update.Invoke(spiel, null);
+            Assert.False(Feld<bool>(spiel, "rPressed"));
+            Assert.False(ziel);
+            spiel.Disactivate();
+        }
+
+        [Fact]
+        public void LabyrinthOhneSpielBleibtAus()
+        {
+            Minigame minigame = new Minigame(0, 0, 320, 320);
+            minigame.Activate(Minigame.Gametype.Labyrinth, "sprung");
+
+            Assert.False(minigame.Active);
+            minigame.Draw(null);
         }
 
         [Fact]

@@ -65,6 +65,9 @@ namespace Tesneha.Minigames
             playerGfxIndex = 0;
 
             drawCount = 0;
+            // A level starts with every switch up and no goal drawn yet.
+            bPressed = gPressed = rPressed = false;
+            finalRect = Rectangle.Empty;
         }
 
         public void Disactivate()
@@ -94,9 +97,8 @@ namespace Tesneha.Minigames
             // two columns, and both must be checked.
             if (xField == playerXField)
             {
-                // Standing on a switch latches its color for the rest of the run. Nothing in this
-                // class resets the flags, and Solid then treats that switch and its blocks as
-                // empty.
+                // Standing on a switch latches its color for the rest of the run, until Activate
+                // starts the next one. Solid then treats that switch and its blocks as empty.
                 Level.Feld feldvergleich = lvl[xField, yField + 2];
                 if (feldvergleich.Typ == Level.Feldtyp.BSwitch)
                     bPressed = true;

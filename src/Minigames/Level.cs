@@ -149,11 +149,10 @@ namespace Tesneha.Minigames
 
             string path = DataRepository.Directories.LevelDir + levelDir + levelName;
 
-            ZipFile zfile = new ZipFile(path + ".lvl");
             // The archive is unpacked beside the level files. The extracted .txt file is read and
             // then deleted below.
-            zfile.ExtractAll(DataRepository.Directories.LevelDir + levelDir);
-            zfile.Dispose();
+            using (ZipFile zfile = new ZipFile(path + ".lvl"))
+                zfile.ExtractAll(DataRepository.Directories.LevelDir + levelDir);
 
             StreamReader reader = new StreamReader(path + ".txt");
 
