@@ -1,645 +1,435 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
+using System.Text;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Content;
-using Ionic.Zip;
+using Microsoft.Xna.Framework.Graphics;
+using System.IO;
 
 namespace Tesneha
 {
     /// <summary>
-    /// Read-only grid of the player's items: one framed box, one row of columnCount cells per 32
-    /// pixels, duplicates shown once with a "(n)" count.
+    /// Game rules and helpers shared by the screens: stat formulas, stat placeholder text, tile
+    /// queries, texture lookup and the line script.
     /// </summary>
-    public class Besitz : IViewObject
+    public static class Funktionen
     {
-        private bool nurAusgerüstet;
-        public bool NurAusgerüstet
+        /// <summary>
+        /// Gibt das Maximale Leben zu einem bestimmten Level wieder
+        /// </summary>
+        /// <param name="level">Level</param>
+        /// <returns>Maximales Leben</returns>
+        public static int GetMaxLifeByLevel(int level)
         {
-            get
-            {
-                return nurAusgerüstet;
-            }
-            set
-            {
-                nurAusgerüstet = value;
-            }
+            // Quadratic growth: level 0 gives 30, level 2 gives 50, level 10 gives 530.
+            return level * level * 5 + 30;
         }
 
-
-        private int x, y, width, height, columnCount;
-        private Items.Itemtyp typ;
-
-        private bool useType;
-
-        public Besitz(int x, int y, int width, int height, int columnCount, bool nurAusgerüstet, Items.Itemtyp typ, bool useType)
+        /// <summary>
+        /// Gibt das Level zu einer bestimmten Erfahrung wieder.
+        /// </summary>
+        /// <param name="exp">gesamte Erfahrung</param>
+        /// <returns>Level</returns>
+        public static int GetLevelByExp(int exp)
         {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-
-            this.nurAusgerüstet = nurAusgerüstet;
-            this.columnCount = columnCount;
-            this.typ = typ;
-            this.useType = useType;
+            // exp / 100 is integer division before the square root, so 0-99 exp is level 1, 100 is
+            // level 2, 400 is level 3, 900 is level 4. Negative exp gives NaN, which
+            // Convert.ToInt32 rejects.
+            return Convert.ToInt32(Math.Truncate(Math.Sqrt(exp / 100))) + 1;
         }
 
-        public void Draw(SpriteBatch spriteBatch)
+        /// <summary>
+        /// Gibt die maximale Magiepunkte zu einem Level wieder
+        /// </summary>
+        /// <param name="level">Level</param>
+        /// <returns>Maximale Magiepunkte</returns>
+        public static int GetMaxMPByLevel(int level)
         {
-            //zeichne Hintergrund
-            spriteBatch.Draw(Funktionen.GetTextureByName("menuback"), new Rectangle(x + 3, y + 3, width - 6, height - 6), Color.White);
+            // Level 0 gives 30, level 5 gives 55.
+            return level * level + 30;
+        }
 
-            //zeichne Rahmen
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(x, y, 16, 16), Color.White);
-            // The negative source width mirrors the corner texture horizontally, so one corner
-            // image serves all four corners; negative height mirrors it vertically.
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(width - 16 + x, y, 16, 16), new Rectangle(16, 0, -16, 16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(x, height - 16 + y, 16, 16), new Rectangle(0, 16, 16, -16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(width - 16 + x, height - 16 + y, 16, 16), new Rectangle(16, 16, -16, -16), Color.White);
+        /// <summary>
+        /// Gibt die Angriffszeit zu einem bestimmten Skill wieder.
+        /// </summary>
+        /// <param name="skill">Anzahl der verteilten Skillpunkte</param>
+        /// <returns>Abklingzeit der Attacke</returns>
+        public static double GetAttackTimeoutBySkill(int skill)
+        {
+            // Cooldown in seconds: 0 skill gives 2.0, 100 skill gives 1.0; a skill of -100 divides
+            // by zero and yields infinity.
+            return 200.0 / (skill + 100.0);
+        }
 
-            // Side edges stretch between the corners, hence y + 16 and height - 32; a box smaller
-            // than 32 pixels gets a negative edge size.
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutilelr"), new Rectangle(x, y + 16, 16, height - 32), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutilelr"), new Rectangle(width - 16 + x, y + 16, 16, height - 32), new Rectangle(16, 0, -16, 16), Color.White);
+        public static int GetDamage(int attackCount, int strength, int attackerLevel, int defenserLevel)
+        {
+            int damage = 0;
+            for (int i = 0; i < attackCount; i++)
+            {
+                // Next(0, 101) returns 0 to 100, so values above 10 hit: 90 of 101 outcomes, about
+                // an 89 percent chance per attack.
+                if (DataRepository.rand.Next(0, 101) > 10)
+                    damage += strength;
+            }
 
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutileud"), new Rectangle(x + 16, y, width - 32, 16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutileud"), new Rectangle(x + 16, y + height - 16, width - 32, 16), new Rectangle(0, 16, 16, -16), Color.White);
+            if (attackerLevel > defenserLevel)
+            {
+                // The level gap multiplies damage: 3 hits of 5 strength at a gap of 2 give 30.
+                damage *= attackerLevel - defenserLevel;
+            }
+            else if (attackerLevel < defenserLevel)
+            {
+                // A higher defender divides with integer division: 15 damage at a gap of 4 gives
+                // 3. Equal levels leave damage unchanged, so this path never divides by zero.
+                damage /= Math.Abs(attackerLevel - defenserLevel);
+            }
+            return damage;
+        }
 
-            //zeichne Items
-            IList<int> playeritems;
-            // Both lists are copied, so the type filter below never changes the player's items or
-            // DataRepository.ausgerüsteteItems.
-            if (nurAusgerüstet)
-                playeritems = new List<int>(DataRepository.ausgerüsteteItems);
+        /// <summary>
+        /// Ersetzt Variablen in einem String zu einem String
+        /// </summary>
+        /// <param name="input">Eingabe mit den zu ersetzenden Variablen</param>
+        /// <returns>Ausgabe mit ersetzten Variablen</returns>
+        public static string ReplaceVars(string input)
+        {
+            // Order matters: %mp% and %leben% are replaced before %maxmp% and %maxleben%, which
+            // they do not match because the text "max" comes first. Name is inserted raw, so
+            // placeholders inside the name are left as typed.
+            input = input.Replace("%mp%", DataRepository.player.Magiepunkte.ToString())
+                .Replace("%maxmp%", GetMaxMPByLevel(DataRepository.player.Level).ToString())
+                .Replace("%leben%", DataRepository.player.Leben.ToString())
+                .Replace("%maxleben%", GetMaxLifeByLevel(DataRepository.player.Level).ToString())
+                .Replace("%gold%", DataRepository.player.Gold.ToString())
+                .Replace("%exp%", DataRepository.player.EXP.ToString())
+                .Replace("%level%", DataRepository.player.Level.ToString())
+                .Replace("%name%", DataRepository.player.Name)
+                .Replace("%skill%", DataRepository.player.SkillPoints.ToString());
+
+            if (input.Contains("%waffen%"))
+            {
+                string waffen = "";
+                try
+                {
+                    if (DataRepository.ausgerüsteteItems.Count == 0)
+                    {
+                        waffen = "Keine Waffen ausgerüstet!";
+                    }
+                    else
+                    {
+                        foreach (int item in DataRepository.ausgerüsteteItems)
+                        {
+                            waffen += Items.GetItemByID(item).Name;
+                            waffen += '\n';
+                        }
+                        // Removes the trailing newline after the last item name.
+                        waffen = waffen.Substring(0, waffen.Length - 1);
+                    }
+                }
+                catch { waffen = "Keine Waffen ausgerüstet!"; }
+                input = input.Replace("%waffen%", waffen);
+            }
+            if (input.Contains("%atktime%"))
+            {
+                // Remaining cooldown is the timeout minus seconds since the last attack, rounded
+                // to one decimal; values below zero show as zero seconds.
+                double time = DataRepository.player.AttackTimeout - Convert.ToDouble((DateTime.Now - DataRepository.player.lastAttackingTime).TotalSeconds);
+                time = Math.Round(time, 1);
+                input = input.Replace("%atktime%", time < 0 ? "0 Sekunden" : time == 1 ? "1 Sekunde" : time + " Sekunden");
+            }
+            return input;
+        }
+
+        
+        /// <summary>
+        /// Gibt die X-Koordinate wieder, auf der der Spieler steht
+        /// </summary>
+        /// <returns>X-Koordinate</returns>
+        public static int GetMiddleX()
+        {
+            // Pixel to tile conversion with 32-pixel tiles; integer division truncates toward
+            // zero.
+            return DataRepository.player.X/32;
+        }
+        /// <summary>
+        /// Gibt die Y-Koordinate wieder, auf dem der Spieler steht
+        /// </summary>
+        /// <returns>Y-Koordinate</returns>
+        public static int GetMiddleY()
+        {
+            return DataRepository.player.Y/32;
+        }
+
+        /// <summary>
+        /// Gibt einen neuen Spielstand wieder
+        /// </summary>
+        public static DataRepository.Player NewPlayer
+        {
+            get {
+                DataRepository.Player p = new DataRepository.Player();
+                p.Gold = 100;
+                // A new player starts at level 0 with full life 30 and 30 magic points, 100 gold
+                // and item 0.
+                p.Level = 0;
+                p.Leben = GetMaxLifeByLevel(0);
+                p.Magiepunkte = GetMaxMPByLevel(0);
+                p.X = 0;
+                p.Y = 0;
+                p.EXP = 0;
+                // The item and chest collections are initialized before AddItem uses them.
+                p.InitializeItems();
+                p.AddItem(0);
+                p.InitializeOpenChests();
+                return p;
+            }
+
+        }
+
+        public static bool IsButtonClicked(this MouseState m)
+        {
+            return m.LeftButton == ButtonState.Pressed || m.MiddleButton == ButtonState.Pressed || m.RightButton == ButtonState.Pressed || m.XButton1 == ButtonState.Pressed || m.XButton2 == ButtonState.Pressed;
+        }
+        public static bool HasMoved(this MouseState m, MouseState b)
+        {
+            return m.X != b.X || m.Y != b.Y;
+        }
+        /// <summary>
+        /// Linear search using object.Equals, so boxed values compare by value and a null value
+        /// matches null entries.
+        /// </summary>
+        public static int IndexOf(this Array array, object value)
+        {
+            for (int i = 0; i < array.Length; i++)
+            {
+                if (object.Equals(array.GetValue(i), value))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        public static bool IsEntityAt(int x, int y)
+        {
+            if (x == DataRepository.player.X / 32 && y == DataRepository.player.Y / 32)
+                return true;
+
+            foreach (Einheit e in DataRepository.einheiten)
+            {
+                // Entity coordinates are cast to int, truncating fractional positions to a tile
+                // index.
+                if ((int)e.X == x && (int)e.Y == y)
+                    return true;
+            }
+            return false;
+        }
+
+        public static bool CanWalkOn(int x, int y)
+        {
+            // Only Custom tiles can block movement; every other tile type is walkable if no entity
+            // stands on it.
+            if(DataRepository.level[x,y].typ == Level.Feld.Typ.Custom)
+            {
+                Level.Feld.Custom custom = DataRepository.level[x, y].custom;
+
+                if (custom.Solid)
+                {
+                    return false;
+                }
+            }
+            return !IsEntityAt(x, y);
+        }
+
+        public static bool IsFieldClear(int x, int y)
+        {
+            // Stricter than CanWalkOn: only Gras or Boden tiles with no entity count as clear.
+            if (DataRepository.level[x, y].typ != Level.Feld.Typ.Gras && DataRepository.level[x, y].typ != Level.Feld.Typ.Boden)
+                return false;
+            return !IsEntityAt(x, y);
+        }
+
+        public static Texture2D GetTextureByName(string textureName)
+        {
+            return GetTextureByName(textureName, 0);
+        }
+        public static Texture2D GetTextureByName(string textureName, int textureID)
+        {
+            // Keys are stored lower case, so lookup ignores case. An unknown name returns the
+            // white texture, but a known name with a too-large index throws.
+            if (DataRepository.textures.ContainsKey(textureName.ToLower()))
+            {
+                IList<Texture2D> t = DataRepository.textures[textureName.ToLower()];
+                return t[textureID];
+            }
             else
-                playeritems = new List<int>(DataRepository.player.GetItems());
-
-
-            // Removal is collected first and done after the loop, because changing a list while a
-            // foreach walks it throws.
-            if (useType)
             {
-                IList<int> toRemove = new List<int>();
-
-                foreach (int id in playeritems)
-                {
-                    int type = id;
-                    if (Items.GetItemByID(type).Typ != typ)
-                    {
-                        toRemove.Add(type);
-                    }
-                }
-
-                foreach (int rID in toRemove)
-                {
-                    int type = rID;
-                    // Remove takes out only the first match per call, but toRemove holds one entry
-                    // per occurrence, so every copy of a wrong-typed ID goes.
-                    playeritems.Remove(type);
-                }
-            }
-
-
-
-            //Verteilung auf Items-Array
-            IList<Items.IItem[]> texte = new List<Items.IItem[]>();
-            IList<Items.IItem> textBuffer = new List<Items.IItem>();
-            IDictionary<Items.IItem, int> itemCount = new Dictionary<Items.IItem, int>();
-
-
-            // A row is closed every columnCount input IDs, counting duplicates, so a row can show
-            // fewer than columnCount items and can be empty; a columnCount of zero throws here.
-            for (int i = 0; i < playeritems.Count; i++)
-            {
-                if ((i % columnCount == 0) && (i != 0))
-                {
-                    texte.Add(textBuffer.ToArray());
-                    textBuffer.Clear();
-                }
-
-                Items.IItem item = Items.GetItemByID(playeritems[i]);
-                // Items are keyed by the object GetItemByID returns, so duplicates merge only if
-                // it returns the same instance for the same ID.
-                if (itemCount.ContainsKey(item))
-                    itemCount[item]++;
-                else
-                {
-                    textBuffer.Add(item);
-                    itemCount.Add(item, 1);
-                }
-            }
-            //textbuffer in letzten Teil einfügen
-            texte.Add(textBuffer.ToArray());
-
-            //Liste zeichnen
-            for (int i = 0; i < texte.Count; i++)
-            {
-                // Column width is (width - 32) / columnCount in integer pixels; for width 432 and
-                // 4 columns each cell starts 100 pixels apart.
-                for (int j = 0; j < texte[i].Length; j++)
-                {
-                    //Icon
-                    spriteBatch.Draw(texte[i][j].Texture, new Rectangle(x + 16 + ((width - 32) / columnCount) * j, y + 16 + i * 32, 32, 32), Color.White);
-
-                    //Text
-                    spriteBatch.DrawString(DataRepository.font, Funktionen.ReplaceVars(texte[i][j].Name + (itemCount[texte[i][j]] == 1 ? "" : " (" + itemCount[texte[i][j]].ToString() + ")")), new Vector2(x + 16 + ((width - 32) / columnCount) * j + 32, y + 24 + i * 32), Color.Black);
-                }
-            }
-
-
-        }
-    }
-
-    /// <summary>
-    /// Keyboard-driven variant of Besitz: W/S/A/D move the highlight, Enter raises
-    /// OnMenuItemSelected with the highlighted item's name.
-    /// </summary>
-    public class BesitzMenü : IViewObject
-    {
-        private int x, y, width, height;
-        private bool nurAusgerüstet;
-        private bool scrollThrough;
-        private int columnCount;
-        private int selectedX, selectedY;
-        private bool useType;
-        private Items.Itemtyp typ;
-
-        public delegate void MenuItemSelectedEventHandler(MenuItemSelectedEventArgs e);
-        public event MenuItemSelectedEventHandler OnMenuItemSelected;
-
-        private IList<Items.IItem[]> texte;
-
-
-        public bool NurAusgerüstet
-        {
-            get
-            {
-                return nurAusgerüstet;
-            }
-            set
-            {
-                nurAusgerüstet = value;
+                return DataRepository.white;
             }
         }
 
-        private IDictionary<Items.IItem, int> itemCount = new Dictionary<Items.IItem, int>();
-
-
-        public bool ScrollThrough
+        public static int GetTextureCountByName(string textureName)
         {
-            get
+            if (DataRepository.textures.ContainsKey(textureName.ToLower()))
             {
-                return scrollThrough;
+                return DataRepository.textures[textureName.ToLower()].Count;
             }
-            set
+            else
             {
-                scrollThrough = value;
+                return 0;
             }
         }
 
-        public BesitzMenü(int x, int y, int width, int height, int columnCount, bool nurAusgerüstet, bool useType, Items.Itemtyp typ)
+        public static Texture2D LoadTextureFromFile(string file, GraphicsDevice device)
         {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-
-            this.nurAusgerüstet = nurAusgerüstet;
-            this.columnCount = columnCount;
-
-            selectedX = 0;
-            selectedY = 0;
-
-            this.typ = typ;
-
-            this.useType = useType;
-
-
-
-            // Subscribes to static events and never unsubscribes, so each instance keeps receiving
-            // keys for as long as the program runs.
-            Tesneha.Events.OnKeyDown += new Events.KeyEventHandler(OnKeyDown);
-            Tesneha.Events.OnKeyUp += new Events.KeyEventHandler(OnKeyUp);
-        }
-
-        private void OnKeyDown(Tesneha.Events.KeyEventArgs e)
-        {
-            if (!ScrollThrough)
-                return;
-
-            // keyWasUp is shared through DataRepository, so one key press moves the selection once
-            // until any key-up handler resets it.
-            if (!DataRepository.keyWasUp)
-                return;
-
-
-            if (e.KeyState.IsKeyDown(Keys.W))
+            if (File.Exists(DataRepository.Directories.BaseDir + "Content/" + file + ".png"))
             {
-                DataRepository.keyWasUp = false;
-                if (selectedY > 0)
-                    selectedY--;
-                else
-                {
-                    // Wrapping up from the top jumps to the last row, which may be shorter; if the
-                    // column does not exist there the selection goes to row 0 instead.
-                    selectedY = this.Texte.Count - 1;
-                    if (this.Texte[selectedY].Length <= selectedX)
-                        selectedY = 0;
-                }
+                // The stream is not disposed here. A missing file falls back to Content/white.png,
+                // and if that is missing too the recursion never ends.
+                return Texture2D.FromStream(device, new FileStream(DataRepository.Directories.BaseDir + "Content/" + file + ".png", FileMode.Open, FileAccess.Read));
             }
-            else if (e.KeyState.IsKeyDown(Keys.S))
+            else
             {
-                DataRepository.keyWasUp = false;
-                if (selectedY == this.Texte.Count - 1)
-                    selectedY = 0;
-                else
-                {
-                    selectedY++;
-                    // Moving down into a shorter row that lacks the current column is undone,
-                    // leaving the selection where it was.
-                    if (this.Texte[selectedY].Length <= selectedX)
-                        selectedY--;
-                }
-            }
-            else if (e.KeyState.IsKeyDown(Keys.A))
-            {
-                DataRepository.keyWasUp = false;
-                if (selectedX > 0)
-                    selectedX--;
-                else
-                    selectedX = this.Texte[selectedY].Length - 1;
-            }
-            else if (e.KeyState.IsKeyDown(Keys.D))
-            {
-                DataRepository.keyWasUp = false;
-                if (selectedX == this.Texte[selectedY].Length - 1)
-                    selectedX = 0;
-                else
-                    selectedX++;
-            }
-            else if (e.KeyState.IsKeyDown(Keys.Enter))
-            {
-                DataRepository.keyWasUp = false;
-                // An empty list, or an empty or shorter row, has no item under the highlight.
-                if (scrollThrough && OnMenuItemSelected != null && 0 <= selectedX && selectedX < this.Texte[selectedY].Length)
-                    OnMenuItemSelected(new MenuItemSelectedEventArgs(selectedX, selectedY, this.Texte[selectedY][selectedX].Name));
+                return LoadTextureFromFile("white", device);
             }
         }
 
-        private void OnKeyUp(Tesneha.Events.KeyEventArgs e)
+        public static void AddTexture(Texture2D texture, string key)
         {
-            DataRepository.keyWasUp = true;
+            if (DataRepository.textures.ContainsKey(key))
+            {
+                // Textures under one key form a list in load order, so the index passed to
+                // GetTextureByName is the load position.
+                DataRepository.textures[key].Add(texture);
+            }
+            else
+            {
+                DataRepository.textures.Add(key, new List<Texture2D> { texture });
+            }
+        }
+        public static void AddItemTexture(Texture2D texture, int itemId)
+        {
+            if (DataRepository.itemTextures.ContainsKey(itemId))
+            {
+                // Item textures keep one per ID; a later load replaces the earlier one.
+                DataRepository.itemTextures[itemId] = texture;
+            }
+            else
+            {
+                DataRepository.itemTextures.Add(itemId, texture);
+            }
         }
 
         /// <summary>
-        /// Built once on first use and cached; later changes to the player's items are not seen
-        /// until texte is reset to null.
+        /// Each command relies on fixed-width prefixes: Substring cuts the command name plus the
+        /// opening bracket and quote, and the end cut removes the closing quote and bracket (2) or
+        /// only the bracket (1). Lines must match these exact forms; others or unknown commands are
+        /// ignored, while malformed known ones throw.
         /// </summary>
-        private IList<Items.IItem[]> Texte
+        public static void ExecScriptLine(string line, GraphicsDevice device)
         {
-            get
+            if (line.StartsWith("//"))
+            { }
+            else if (line.StartsWith("LoadTex"))
             {
-                if (texte == null)
-                {
-                    // itemCount is rebuilt together with the rows so counts and rows always come
-                    // from the same pass.
-                    itemCount = new Dictionary<Items.IItem, int>();
-                    IList<int> playeritems;
-                    if (nurAusgerüstet)
-                        playeritems = new List<int>(DataRepository.ausgerüsteteItems);
-                    else
-                    {
-                        // Copies the player's items so the type filter below never changes the
-                        // player's own list.
-                        int[] tmp = new int[DataRepository.player.GetItems().Count];
-                        DataRepository.player.GetItems().CopyTo(tmp, 0);
-                        playeritems = new List<int>(tmp);
-                    }
-
-
-                    if (useType)
-                    {
-                        IList<int> toRemove = new List<int>();
-
-                        foreach (int id in playeritems)
-                        {
-                            int type = id;
-                            if (Items.GetItemByID(type).Typ != typ)
-                            {
-                                toRemove.Add(type);
-                            }
-                        }
-
-                        foreach (int rID in toRemove)
-                        {
-                            int type = rID;
-                            playeritems.Remove(type);
-                        }
-                    }
-
-
-
-                    //Verteilung auf Items-Array
-                    IList<Items.IItem[]> tempTexte = new List<Items.IItem[]>();
-                    IList<Items.IItem> textBuffer = new List<Items.IItem>();
-
-
-                    // Same row split as Besitz: a row break every columnCount input IDs,
-                    // duplicates counted but not shown again.
-                    for (int i = 0; i < playeritems.Count; i++)
-                    {
-                        if ((i % columnCount == 0) && (i != 0))
-                        {
-                            tempTexte.Add(textBuffer.ToArray());
-                            textBuffer.Clear();
-                        }
-
-                        Items.IItem item = Items.GetItemByID(playeritems[i]);
-                        if (itemCount.ContainsKey(item))
-                            itemCount[item]++;
-                        else
-                        {
-                            textBuffer.Add(item);
-                            itemCount.Add(item, 1);
-                        }
-                    }
-                    //textbuffer in letzten Teil einfügen
-                    tempTexte.Add(textBuffer.ToArray());
-
-                    texte = tempTexte;
-                }
-
-                return texte;
+                line = line.Substring(9);
+                line = line.Substring(0, line.Length - 2);
+                // With a comma the first quoted part is the texture key and the second, after a
+                // space and opening quote, is the file; without one the name is both key and file.
+                if (line.Contains(","))
+                    AddTexture(LoadTextureFromFile(line.Split(',')[1].Substring(1), device), line.Substring(0, line.IndexOf("\"")).ToLower());
+                else
+                    AddTexture(LoadTextureFromFile(line, device), line.ToLower());
             }
-        }
-
-        public void Draw(SpriteBatch spriteBatch)
-        {
-            #region Zeichne Hintergrund
-            spriteBatch.Draw(Funktionen.GetTextureByName("menuback"), new Rectangle(x + 3, y + 3, width - 6, height - 6), Color.White);
-
-            //zeichne Rahmen
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(x, y, 16, 16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(width - 16 + x, y, 16, 16), new Rectangle(16, 0, -16, 16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(x, height - 16 + y, 16, 16), new Rectangle(0, 16, 16, -16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(width - 16 + x, height - 16 + y, 16, 16), new Rectangle(16, 16, -16, -16), Color.White);
-
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutilelr"), new Rectangle(x, y + 16, 16, height - 32), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutilelr"), new Rectangle(width - 16 + x, y + 16, 16, height - 32), new Rectangle(16, 0, -16, 16), Color.White);
-
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutileud"), new Rectangle(x + 16, y, width - 32, 16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutileud"), new Rectangle(x + 16, y + height - 16, width - 32, 16), new Rectangle(0, 16, 16, -16), Color.White);
-            #endregion
-
-            #region Werte zeichnen
-
-            for (int i = 0; i < Texte.Count; i++)
+            else if (line.StartsWith("ItemTex"))
             {
-                for (int j = 0; j < Texte[i].Length; j++)
+                line = line.Substring(8);
+                line = line.Substring(0, line.Length - 2);
+                int itemId = int.Parse(line.Substring(0, line.IndexOf(',')));
+                AddItemTexture(LoadTextureFromFile(line.Substring(line.IndexOf(',') + 2), device), itemId);
+            }
+            else if (line.StartsWith("Exec"))
+            {
+                line = line.Substring(6);
+                line = line.Substring(0, line.Length - 2);
+                // Runs another script file synchronously; a file that includes itself recurses
+                // without limit.
+                ExecScriptFile(DataRepository.Directories.ScriptDir + line + ".txt", device);
+            }
+            else if (line.StartsWith("SetPlayerPos"))
+            {
+                line = line.Substring(13);
+                line = line.Substring(0, line.Length - 1);
+                string[] xy = line.Split(',');
+                // Script coordinates are tiles, stored as pixels by multiplying by 32.
+                DataRepository.player.X = int.Parse(xy[0]) * 32;
+                DataRepository.player.Y = int.Parse(xy[1]) * 32;
+            }
+            else if (line.StartsWith("SetMap"))
+            {
+                line = line.Substring(8);
+                line = line.Substring(0, line.Length - 2);
+                DataRepository.currentMapName = line;
+                DataRepository.level.Load(line);
+                DataRepository.einheiten.Clear();
+            }
+            else if (line.StartsWith("AddGold"))
+            {
+                line = line.Substring(8);
+                line = line.Substring(0, line.Length - 1);
+                DataRepository.player.Gold += int.Parse(line);
+            }
+            else if (line.StartsWith("AddItem"))
+            {
+                line =line.Substring(8);
+                line = line.Substring(0, line.Length - 1);
+                // A quoted argument is an item name, otherwise a numeric item ID.
+                if (line[0] == '"' && line[line.Length - 1] == '"')
                 {
-                    spriteBatch.Draw(Texte[i][j].Texture, new Rectangle(x + 16 + ((width - 32) / columnCount) * j, y + 16 + i * 32, 32, 32), Color.White);
-
-                    string s = Texte[i][j].Name + (itemCount[Texte[i][j]] == 1 ? "" : " (" + itemCount[Texte[i][j]].ToString() + ")");
-                    // Only the cell at selectedX and selectedY gets the highlight colour.
-                    if ((i == selectedY) && (j == selectedX))
-                        spriteBatch.DrawString(DataRepository.font, Funktionen.ReplaceVars(s), new Vector2(x + 16 + ((width - 32) / columnCount) * j + 32, y + 24 + i * 32), DataRepository.menuSelected);
-                    else
-                        spriteBatch.DrawString(DataRepository.font, Funktionen.ReplaceVars(s), new Vector2(x + 16 + ((width - 32) / columnCount) * j + 32, y + 24 + i * 32), Color.Black);
+                    DataRepository.player.AddItem(Items.GetItemByName(line.Substring(1,line.Length - 2)));
+                }
+                else
+                {
+                    DataRepository.player.AddItem(int.Parse(line));
                 }
             }
-            #endregion
+            else if (line.StartsWith("AddBlock"))
+            {
+                line = line.Substring(9);
+                line = line.Substring(0, line.Length - 1);
+                string[] block = line.Split(',');
+                // The first quoted argument is passed second and the second first, followed by two
+                // integers.
+                DataRepository.level.AddBlock(block[1].Substring(1,block[1].Length -2), block[0].Substring(1,block[0].Length - 2), int.Parse(block[2]), int.Parse(block[3]));
+            }
+            else if(line.StartsWith("Text"))
+            {
+                line = line.Substring(6);
+                line = line.Substring(0, line.Length - 2);
+                Events.RaiseOnTextRequestEvent(new Events.TextRequestEventArgs(line));
+            }
         }
 
-
-        public class MenuItemSelectedEventArgs
+        public static void ExecScript(string script, GraphicsDevice device)
         {
-            private int x, y;
-            private string text;
-
-
-            #region Felder
-            public string SelectedText
+            // Splits on CRLF and on newline, so no line keeps a carriage return that would break
+            // the fixed end cuts.
+            string[] lines = script.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+            foreach (string line in lines)
             {
-                get
+                ExecScriptLine(line, device);
+            }
+        }
+
+        public static void ExecScriptFile(string scriptFilePath, GraphicsDevice device)
+        {
+            using (StreamReader sr = new StreamReader(scriptFilePath, Encoding.Default))
+            {
+                while(!sr.EndOfStream)
                 {
-                    return this.text;
+                    ExecScriptLine(sr.ReadLine(), device);
                 }
             }
-
-            public int SelectedX
-            {
-                get
-                {
-                    return this.x;
-                }
-            }
-
-            public int SelectedY
-            {
-                get
-                {
-                    return this.y;
-                }
-            }
-            #endregion
-
-            public MenuItemSelectedEventArgs(int selectedX, int selectedY, string selectedText)
-            {
-                x = selectedX;
-                y = selectedY;
-                text = selectedText;
-            }
-
-
-
-        }
-    }
-
-    /// <summary>
-    /// Fires OnTick on a background thread about every timeout seconds while active, checking every
-    /// 100 ms, so ticks can be up to 100 ms late.
-    /// </summary>
-    public class Timer : IViewObject
-    {
-        private bool active;
-        public bool Active
-        {
-            get
-            {
-                return this.active;
-            }
-        }
-
-
-        private DateTime tickTime;
-        private double timeout;
-
-        public double Timeout
-        {
-            get
-            {
-                return this.timeout;
-            }
-            set
-            {
-                this.timeout = value;
-            }
-        }
-
-
-
-        public event Events.EmptyEventHandler OnTick;
-
-
-        public void Start(double timeout)
-        {
-            this.timeout = timeout;
-            this.Start();
-        }
-
-        /// <summary>
-        /// Each call starts a new thread; calling Start twice while active leaves two loops firing
-        /// OnTick.
-        /// </summary>
-        public void Start()
-        {
-            this.active = true;
-            this.tickTime = DateTime.Now;
-            new System.Threading.Thread(Time).Start();
-        }
-
-        public void Stop()
-        {
-            this.active = false;
-        }
-
-        public Timer(double timeout)
-        {
-            this.active = false;
-            // Start sets tickTime again, so the first tick comes a full timeout after Start.
-            this.tickTime = DateTime.Now;
-            this.timeout = timeout;
-        }
-
-
-        private void Time()
-        {
-            while (this.active)
-            {
-                System.Threading.Thread.Sleep(100);
-                if ((DateTime.Now - tickTime).TotalSeconds >= timeout)
-                {
-                    tickTime = DateTime.Now;
-                    // OnTick runs on the timer thread, not the game thread.
-                    if (this.OnTick != null)
-                        this.OnTick();
-                }
-            }
-        }
-
-        public void Draw(SpriteBatch spriteBatch)
-        {
-
-        }
-    }
-
-    /// <summary>
-    /// Credits box whose lines scroll upward one pixel per Draw call, starting below the visible
-    /// area.
-    /// </summary>
-    public class ScrollingTextbox : IViewObject
-    {
-        int yOffset;
-        private int x, y, width, height;
-
-        private string[] texte;
-
-        public string[] Texte
-        {
-            get
-            {
-                return this.texte;
-            }
-            set
-            {
-                this.texte = value;
-            }
-        }
-
-        public event Events.EmptyEventHandler OnScrollingFinished;
-
-        public ScrollingTextbox(int x, int y, int width, int height, string[] texte)
-        {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-
-            this.texte = texte;
-
-
-            // Starting the offset at the box height puts the first line below the text area.
-            yOffset = height;
-        }
-
-
-        public void Draw(SpriteBatch spriteBatch)
-        {
-            #region Zeichne Hintergrund
-            spriteBatch.Draw(Funktionen.GetTextureByName("menuback"), new Rectangle(x + 3, y + 3, width - 6, height - 6), Color.White);
-
-            //zeichne Rahmen
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(x, y, 16, 16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(width - 16 + x, y, 16, 16), new Rectangle(16, 0, -16, 16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(x, height - 16 + y, 16, 16), new Rectangle(0, 16, 16, -16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menucorner"), new Rectangle(width - 16 + x, height - 16 + y, 16, 16), new Rectangle(16, 16, -16, -16), Color.White);
-
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutilelr"), new Rectangle(x, y + 16, 16, height - 32), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutilelr"), new Rectangle(width - 16 + x, y + 16, 16, height - 32), new Rectangle(16, 0, -16, 16), Color.White);
-
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutileud"), new Rectangle(x + 16, y, width - 32, 16), Color.White);
-            spriteBatch.Draw(Funktionen.GetTextureByName("menutileud"), new Rectangle(x + 16, y + height - 16, width - 32, 16), new Rectangle(0, 16, 16, -16), Color.White);
-            #endregion
-
-
-
-            bool first = false;
-
-            for (int i = 0; i < this.texte.Length; i++)
-            {
-                // Line i sits 16 pixels below line i - 1; the value is a vertical position despite
-                // its name.
-                int xPos = y + 16 + i * 16 + yOffset - 64;
-                // Only lines inside the frame are drawn; with the bottom at height - 32 a line
-                // never overlaps the lower border.
-                if ((xPos >= y + 16) && (xPos <= y + height - 32))
-                {
-                    first = true;
-                    string s = Funktionen.ReplaceVars(texte[i]);
-
-                    // Centres the line in the inner width: for width 432 and a 100-pixel string, x
-                    // + 16 + (400 - 100) / 2 = x + 166.
-                    int width = x + 16 + ((this.width - 32) - (int)DataRepository.font.MeasureString(s).X) / 2;
-
-
-                    spriteBatch.DrawString(DataRepository.font, s, new Vector2(width, xPos), Color.Black);
-                }
-            }
-            // When no line is visible any more the event fires, and it keeps firing on every later
-            // Draw until ResetScrolling.
-            if (!first)
-                if (OnScrollingFinished != null)
-                    OnScrollingFinished();
-
-            yOffset--;
-        }
-
-        public void ResetScrolling()
-        {
-            yOffset = height;
         }
     }
 }
