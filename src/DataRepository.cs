@@ -362,6 +362,6 @@ namespace Tesneha
         #endregion
 
         public static readonly Random rand = new Random();
-        public static double playerGrahphicXShift = 0;
+        public static double playerGraphicXShift = 0;
     }
 }

@@ -73,7 +73,7 @@ namespace Tesneha
         /// <summary>
         /// Längenangabe des Levels
         /// </summary>
-        public int Heigth
+        public int Height
         {
             get
             {
@@ -328,7 +328,7 @@ namespace Tesneha
                 for (int y = 0; y < felder.Count; y++)
                 {
                     // The rows are stored as [y][x] but the grid is indexed [x, y], so Width is
-                    // the line length and Heigth is the line count.
+                    // the line length and Height is the line count.
                     _felder[x, y] = felder[y][x];
                 }
             }
@@ -417,11 +417,11 @@ namespace Tesneha
                     // Portal data is separated by "..". For example, "5..7..'town'" gives x 5, y 7
                     // and map "town"; the first and last characters of the map name are removed as
                     // quote marks.
-                    string[] values2 = data.data.Split(new[] { ".." }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] portalData = data.data.Split(new[] { ".." }, StringSplitOptions.RemoveEmptyEntries);
 
-                    int nextX = Convert.ToInt32(values2[0]);
-                    int nextY = Convert.ToInt32(values2[1]);
-                    string mapName = values2[2].Substring(1, values2[2].Length - 2);
+                    int nextX = Convert.ToInt32(portalData[0]);
+                    int nextY = Convert.ToInt32(portalData[1]);
+                    string mapName = portalData[2].Substring(1, portalData[2].Length - 2);
 
                     f = new Feld(Feld.Typ.Portal, new Feld.Portal(nextX, nextY, mapName), new Feld.NPC(), new Feld.JumpRunPortal(), 0);
 
@@ -429,12 +429,12 @@ namespace Tesneha
                 case "jrp":
                     // Data has the form x..y..'final map'..'jump-run level', with the quote
                     // characters removed from the last two fields.
-                    string[] values3 = data.data.Split(new[] { ".." }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] jumpRunData = data.data.Split(new[] { ".." }, StringSplitOptions.RemoveEmptyEntries);
 
-                    int finalPortalX = Convert.ToInt32(values3[0]);
-                    int finalPortalY = Convert.ToInt32(values3[1]);
-                    string finalPortalMapName = values3[2].Substring(1, values3[2].Length - 2);
-                    string jumpRunLevel = values3[3].Substring(1, values3[3].Length - 2);
+                    int finalPortalX = Convert.ToInt32(jumpRunData[0]);
+                    int finalPortalY = Convert.ToInt32(jumpRunData[1]);
+                    string finalPortalMapName = jumpRunData[2].Substring(1, jumpRunData[2].Length - 2);
+                    string jumpRunLevel = jumpRunData[3].Substring(1, jumpRunData[3].Length - 2);
 
                     f = new Feld(Feld.Typ.JumpRunPortal, new Feld.Portal(), new Feld.NPC(), new Feld.JumpRunPortal(new Feld.Portal(finalPortalX, finalPortalY, finalPortalMapName), jumpRunLevel), 0);
 
@@ -507,7 +507,7 @@ namespace Tesneha
         }
 
         /// <summary>
-        /// Returns the fields around the specified x and y with a heigth of 10 and a width of 10
+        /// Returns the fields around the specified x and y with a height of 10 and a width of 10
         /// </summary>
         /// <param name="x">X axis</param>
         /// <param name="y">Y axis</param>

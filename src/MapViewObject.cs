@@ -340,7 +340,7 @@ namespace Tesneha
 
             //Charakter
 
-            Rectangle originChar = new Rectangle(Convert.ToInt32(Math.Truncate(DataRepository.playerGrahphicXShift) * Funktionen.GetTextureByName("charakter").Width / 4), DataRepository.direction * Funktionen.GetTextureByName("charakter").Height / 4+ Funktionen.GetTextureByName("charakter").Height / 8, Funktionen.GetTextureByName("charakter").Width / 4, Funktionen.GetTextureByName("charakter").Height / 8);
+            Rectangle originChar = new Rectangle(Convert.ToInt32(Math.Truncate(DataRepository.playerGraphicXShift) * Funktionen.GetTextureByName("charakter").Width / 4), DataRepository.direction * Funktionen.GetTextureByName("charakter").Height / 4+ Funktionen.GetTextureByName("charakter").Height / 8, Funktionen.GetTextureByName("charakter").Width / 4, Funktionen.GetTextureByName("charakter").Height / 8);
             // The character is always at 160 px (5 tiles) from the view origin. The camera follows
             // the player.
             spriteBatch.Draw(Funktionen.GetTextureByName("charakter"), new Rectangle(x + 160, y + 160, 32, 32), originChar, Color.White);
@@ -413,7 +413,7 @@ namespace Tesneha
                 }
             }
             //Charakter
-            originChar = new Rectangle(Convert.ToInt32(Math.Truncate(DataRepository.playerGrahphicXShift) * Funktionen.GetTextureByName("charakter").Width / 4), DataRepository.direction * Funktionen.GetTextureByName("charakter").Height / 4, Funktionen.GetTextureByName("charakter").Width / 4, Funktionen.GetTextureByName("charakter").Height / 8);
+            originChar = new Rectangle(Convert.ToInt32(Math.Truncate(DataRepository.playerGraphicXShift) * Funktionen.GetTextureByName("charakter").Width / 4), DataRepository.direction * Funktionen.GetTextureByName("charakter").Height / 4, Funktionen.GetTextureByName("charakter").Width / 4, Funktionen.GetTextureByName("charakter").Height / 8);
 
             spriteBatch.Draw(Funktionen.GetTextureByName("charakter"), new Rectangle(x + 160, y + 128, 32, 32), originChar, Color.White);
             
@@ -458,7 +458,7 @@ namespace Tesneha
                 UpdateFloatingTexts();
                 // About one spawn attempt per 100 updates, and only while the count stays under
                 // map area / SpawnCost. For 100×100 and a cost of 500 that is 20 units.
-                if (DataRepository.rand.NextDouble() >= .99 && DataRepository.einheiten.Count < DataRepository.level.Width * DataRepository.level.Heigth / DataRepository.level.Spawn.SpawnCost)
+                if (DataRepository.rand.NextDouble() >= .99 && DataRepository.einheiten.Count < DataRepository.level.Width * DataRepository.level.Height / DataRepository.level.Spawn.SpawnCost)
                     SpawnEnemy(RandomEnemy());
             }
         }
@@ -551,7 +551,7 @@ namespace Tesneha
             // Keys must be released between presses, or holding a key would skip through the
             // dialogue.
             DataRepository.keyWasUp = true;
-            DataRepository.playerGrahphicXShift = 0;
+            DataRepository.playerGraphicXShift = 0;
         }
         
         private void OnKeyDown(Events.KeyEventArgs e)
@@ -676,9 +676,9 @@ namespace Tesneha
                 }
                 // Each step moves the walk animation on by 1/8 frame. It wraps at 4, so one full
                 // cycle takes 32 steps.
-                if (walked) DataRepository.playerGrahphicXShift += 0.125;
-                if (DataRepository.playerGrahphicXShift >= 4)
-                    DataRepository.playerGrahphicXShift = 0;
+                if (walked) DataRepository.playerGraphicXShift += 0.125;
+                if (DataRepository.playerGraphicXShift >= 4)
+                    DataRepository.playerGraphicXShift = 0;
             }
         }
 
@@ -966,7 +966,7 @@ namespace Tesneha
             for (int u = 0; u < 3; u++)
             {
                 int xToSpawn = DataRepository.rand.Next(0, DataRepository.level.Width);
-                int yToSpawn = DataRepository.rand.Next(0, DataRepository.level.Heigth);
+                int yToSpawn = DataRepository.rand.Next(0, DataRepository.level.Height);
                 if (!Funktionen.IsFieldClear(xToSpawn, yToSpawn))
                 {
                     for (int i = -3; i <= 3; i++)

@@ -606,31 +606,30 @@ namespace Tesneha
 
 
 
-            bool first = false;
+            bool lineDrawn = false;
 
             for (int i = 0; i < this.texte.Length; i++)
             {
-                // Line i sits 16 pixels below line i - 1; the value is a vertical position despite
-                // its name.
-                int xPos = y + 16 + i * 16 + yOffset - 64;
+                // Line i sits 16 pixels below line i - 1.
+                int yPos = y + 16 + i * 16 + yOffset - 64;
                 // Only lines inside the frame are drawn; with the bottom at height - 32 a line
                 // never overlaps the lower border.
-                if ((xPos >= y + 16) && (xPos <= y + height - 32))
+                if ((yPos >= y + 16) && (yPos <= y + height - 32))
                 {
-                    first = true;
+                    lineDrawn = true;
                     string s = Funktionen.ReplaceVars(texte[i]);
 
                     // Centres the line in the inner width: for width 432 and a 100-pixel string, x
                     // + 16 + (400 - 100) / 2 = x + 166.
-                    int width = x + 16 + ((this.width - 32) - (int)DataRepository.font.MeasureString(s).X) / 2;
+                    int xPos = x + 16 + ((this.width - 32) - (int)DataRepository.font.MeasureString(s).X) / 2;
 
 
-                    spriteBatch.DrawString(DataRepository.font, s, new Vector2(width, xPos), Color.Black);
+                    spriteBatch.DrawString(DataRepository.font, s, new Vector2(xPos, yPos), Color.Black);
                 }
             }
             // When no line is visible any more the event fires, and it keeps firing on every later
             // Draw until ResetScrolling.
-            if (!first)
+            if (!lineDrawn)
                 if (OnScrollingFinished != null)
                     OnScrollingFinished();
 

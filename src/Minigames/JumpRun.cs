@@ -147,7 +147,7 @@ namespace Tesneha.Minigames
 
             int feldIndex = xField;
 
-            bool platzrechts = true;
+            bool platz = true;
 
             if (ks.IsKeyDown(Keys.D))
             {
@@ -162,20 +162,20 @@ namespace Tesneha.Minigames
                         // Both rows the player's body covers must be free in the target column.
                         for (int i = yField; i <= yField + 1; i++)
                         {
-                            platzrechts = platzrechts && !Solid(this.lvl[feldIndex, i]);
+                            platz = platz && !Solid(this.lvl[feldIndex, i]);
                         }
                     }
                     else
                     {
                         for (int i = yField; i <= yField + 1; i++)
                         {
-                            platzrechts = platzrechts && !Solid(this.lvl[feldIndex, i]);
+                            platz = platz && !Solid(this.lvl[feldIndex, i]);
                         }
                     }
                 }
 
                 // Even when blocked, the running animation still advances.
-                if (platzrechts)
+                if (platz)
                     playerX += 2;
 
                 action = Action.RunningRight;
@@ -190,19 +190,19 @@ namespace Tesneha.Minigames
                     {
                         for (int i = yField; i <= yField + 1; i++)
                         {
-                            platzrechts = platzrechts && !Solid(this.lvl[feldIndex, i]);
+                            platz = platz && !Solid(this.lvl[feldIndex, i]);
                         }
                     }
                     else
                     {
                         for (int i = yField; i <= yField + 1; i++)
                         {
-                            platzrechts = platzrechts && !Solid(this.lvl[feldIndex, i]);
+                            platz = platz && !Solid(this.lvl[feldIndex, i]);
                         }
                     }
                 }
 
-                if (platzrechts)
+                if (platz)
                     playerX -= 2;
 
                 action = Action.RunningLeft;
