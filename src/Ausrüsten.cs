@@ -75,7 +75,7 @@ namespace Tesneha
             else
             {
                 // Adding is allowed only while fewer than three weapons are equipped.
-                if (DataRepository.ausgerüsteteItems.Count < 3)
+                if (DataRepository.ausgerüsteteItems.Count < DataRepository.WeaponLimit)
                 {
                     DataRepository.ausgerüsteteItems.Add(Tesneha.Items.GetIDOfItem(item));
                     this.text = e.SelectedText + " ausgerüstet.";

@@ -150,7 +150,7 @@ namespace Tesneha
         {
             // Pixel to tile conversion with 32-pixel tiles; integer division truncates toward
             // zero.
-            return DataRepository.player.X/32;
+            return DataRepository.player.X/DataRepository.FIELDSIZE;
         }
         /// <summary>
         /// Gibt die Y-Koordinate wieder, auf dem der Spieler steht
@@ -158,7 +158,7 @@ namespace Tesneha
         /// <returns>Y-Koordinate</returns>
         public static int GetMiddleY()
         {
-            return DataRepository.player.Y/32;
+            return DataRepository.player.Y/DataRepository.FIELDSIZE;
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace Tesneha
 
         public static bool IsEntityAt(int x, int y)
         {
-            if (x == DataRepository.player.X / 32 && y == DataRepository.player.Y / 32)
+            if (x == DataRepository.player.X / DataRepository.FIELDSIZE && y == DataRepository.player.Y / DataRepository.FIELDSIZE)
                 return true;
 
             foreach (Einheit e in DataRepository.einheiten)
@@ -362,8 +362,8 @@ namespace Tesneha
                 line = line.Substring(0, line.Length - 1);
                 string[] xy = line.Split(',');
                 // Script coordinates are tiles, stored as pixels by multiplying by 32.
-                DataRepository.player.X = int.Parse(xy[0]) * 32;
-                DataRepository.player.Y = int.Parse(xy[1]) * 32;
+                DataRepository.player.X = int.Parse(xy[0]) * DataRepository.FIELDSIZE;
+                DataRepository.player.Y = int.Parse(xy[1]) * DataRepository.FIELDSIZE;
             }
             else if (line.StartsWith("SetMap"))
             {

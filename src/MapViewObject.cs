@@ -208,8 +208,8 @@ namespace Tesneha
                     DataRepository.currentMapName = jrPort.mapName;
                     DataRepository.level.Load(jrPort.mapName);
                     DataRepository.einheiten.Clear();
-                    DataRepository.player.X = jrPort.x * 32;
-                    DataRepository.player.Y = jrPort.y * 32;
+                    DataRepository.player.X = jrPort.x * DataRepository.FIELDSIZE;
+                    DataRepository.player.Y = jrPort.y * DataRepository.FIELDSIZE;
                     NPCInteract("Level geschafft!");
                     // The minigame reads the keyboard itself, so the run key may still be held: the
                     // text waits for its release, as every text does.
@@ -266,7 +266,7 @@ namespace Tesneha
             if (!npcTextActive && !npcMenuActive) Update();
             // Three extra rows are fetched so that tall sprites (trees, walls, roofs) below the
             // view still reach into it.
-            Level.Feld[,] closeFields = DataRepository.level.GetFieldsAround(middleX, middleY, width / 32, height / 32 + 3);
+            Level.Feld[,] closeFields = DataRepository.level.GetFieldsAround(middleX, middleY, width / DataRepository.FIELDSIZE, height / DataRepository.FIELDSIZE + 3);
             spriteBatch.Draw(Funktionen.GetTextureByName("gras"), new Rectangle(x, y, width, height), Color.White);
             for (int i = 0; i < closeFields.GetLength(0); i++)
             {
@@ -274,7 +274,7 @@ namespace Tesneha
                 {
                     // Row j is drawn one tile up (j - 1). This lines up with the extra rows and
                     // the 64-pixel-high objects drawn later.
-                    Rectangle destination = new Rectangle(x + i * 32, y + (j - 1) * 32, 32, 32);
+                    Rectangle destination = new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 1) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE);
                     if (closeFields[i, j].typ == Level.Feld.Typ.Boden)
                     {
                         spriteBatch.Draw(Funktionen.GetTextureByName("holz"), destination, Color.White);
@@ -311,8 +311,8 @@ namespace Tesneha
             }
 
             // Pixels to tiles: a player at pixel 100 is on tile 3.
-            int playerXOnMap = DataRepository.player.X / 32;
-            int playerYOnMap = DataRepository.player.Y / 32;
+            int playerXOnMap = DataRepository.player.X / DataRepository.FIELDSIZE;
+            int playerYOnMap = DataRepository.player.Y / DataRepository.FIELDSIZE;
             // The view starts five tiles left of and above the player, so the player appears at
             // relative tile 5.
             int xOnField = playerXOnMap - 5;
@@ -333,7 +333,7 @@ namespace Tesneha
                         Texture2D texture = Funktionen.GetTextureByName(tempEinheit.Name);
                         Rectangle origin = new Rectangle(0, texture.Height / 2, texture.Width, texture.Height / 2);
 
-                        spriteBatch.Draw(texture, new Rectangle(relX * 32, relY * 32, 32, 32), origin, Color.White);
+                        spriteBatch.Draw(texture, new Rectangle(relX * DataRepository.FIELDSIZE, relY * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), origin, Color.White);
                     }
                 }
             }
@@ -343,7 +343,7 @@ namespace Tesneha
             Rectangle originChar = new Rectangle(Convert.ToInt32(Math.Truncate(DataRepository.playerGraphicXShift) * Funktionen.GetTextureByName("charakter").Width / 4), DataRepository.direction * Funktionen.GetTextureByName("charakter").Height / 4+ Funktionen.GetTextureByName("charakter").Height / 8, Funktionen.GetTextureByName("charakter").Width / 4, Funktionen.GetTextureByName("charakter").Height / 8);
             // The character is always at 160 px (5 tiles) from the view origin. The camera follows
             // the player.
-            spriteBatch.Draw(Funktionen.GetTextureByName("charakter"), new Rectangle(x + 160, y + 160, 32, 32), originChar, Color.White);
+            spriteBatch.Draw(Funktionen.GetTextureByName("charakter"), new Rectangle(x + 160, y + 160, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), originChar, Color.White);
 
             //andere Felder
             for (int i = 0; i < closeFields.GetLength(0); i++)
@@ -355,7 +355,7 @@ namespace Tesneha
                         case Level.Feld.Typ.Baum:
                             // 64-pixel-high objects are drawn two rows up so their base sits on
                             // tile j - 1, the same row as the floor.
-                            spriteBatch.Draw(Funktionen.GetTextureByName("baum", closeFields[i, j].textureID), new Rectangle(x + i * 32, y + (j - 2) * 32, 32, 64), Color.White);
+                            spriteBatch.Draw(Funktionen.GetTextureByName("baum", closeFields[i, j].textureID), new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 2) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, 64), Color.White);
                             break;
                         case Level.Feld.Typ.NPC:
                             // The NPC's direction string must be a DataRepository.Directions name,
@@ -363,28 +363,28 @@ namespace Tesneha
                             int direction = (int) Enum.Parse(typeof (DataRepository.Directions), closeFields[i, j].npc.direction);
                             Texture2D npcPic = Funktionen.GetTextureByName(closeFields[i, j].npc.textureName);
                             Rectangle origin = new Rectangle(0, direction * npcPic.Height / 4, npcPic.Width / 4, npcPic.Height / 4);
-                            spriteBatch.Draw(npcPic, new Rectangle(x + i * 32, y + (j - 2) * 32, 32, 64), origin, Color.White);
+                            spriteBatch.Draw(npcPic, new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 2) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, 64), origin, Color.White);
                             break;
                         case Level.Feld.Typ.Mauer:
-                            spriteBatch.Draw(Funktionen.GetTextureByName("mauer"), new Rectangle(x + i * 32, y + (j - 2) * 32, 32, 64), Color.White);
-                            spriteBatch.Draw(Funktionen.GetTextureByName("zinne"), new Rectangle(x + i * 32, y + (j - 3) * 32, 32, 32), Color.White);
+                            spriteBatch.Draw(Funktionen.GetTextureByName("mauer"), new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 2) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, 64), Color.White);
+                            spriteBatch.Draw(Funktionen.GetTextureByName("zinne"), new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 3) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), Color.White);
                             break;
                         case Level.Feld.Typ.Haus:
-                            spriteBatch.Draw(Funktionen.GetTextureByName("mauer"), new Rectangle(x + i * 32, y + (j - 2) * 32, 32, 64), Color.White);
-                            spriteBatch.Draw(Funktionen.GetTextureByName("dach"), new Rectangle(x + i * 32, y + (j - 3) * 32, 32, 32), Color.White);
+                            spriteBatch.Draw(Funktionen.GetTextureByName("mauer"), new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 2) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, 64), Color.White);
+                            spriteBatch.Draw(Funktionen.GetTextureByName("dach"), new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 3) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), Color.White);
                             break;
                         case Level.Feld.Typ.Portal:
-                            spriteBatch.Draw(Funktionen.GetTextureByName("portal"), new Rectangle(x + i * 32, y + (j - 1) * 32, 32, 32), Color.White);
+                            spriteBatch.Draw(Funktionen.GetTextureByName("portal"), new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 1) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), Color.White);
                             break;
                         case Level.Feld.Typ.JumpRunPortal:
-                            spriteBatch.Draw(Funktionen.GetTextureByName("portal"), new Rectangle(x + i * 32, y + (j - 1) * 32, 32, 32), Color.Red);
+                            spriteBatch.Draw(Funktionen.GetTextureByName("portal"), new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 1) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), Color.Red);
                             break;
                         case Level.Feld.Typ.Chest:
-                            spriteBatch.Draw(Funktionen.GetTextureByName("truhe"), new Rectangle(x + i * 32, y + (j - 1) * 32, 32, 32), Color.White);
+                            spriteBatch.Draw(Funktionen.GetTextureByName("truhe"), new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 1) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), Color.White);
                             break;
                         case Level.Feld.Typ.Custom:
                             Level.Feld.Custom custom = closeFields[i, j].custom;
-                            spriteBatch.Draw(Funktionen.GetTextureByName(custom.Texture), new Rectangle(x + i * 32, y + (j - 1) * 32, 32, 32), Color.White);
+                            spriteBatch.Draw(Funktionen.GetTextureByName(custom.Texture), new Rectangle(x + i * DataRepository.FIELDSIZE, y + (j - 1) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), Color.White);
                             break;
                     }
                 }
@@ -407,7 +407,7 @@ namespace Tesneha
                             Texture2D texture = Funktionen.GetTextureByName(tempEinheit.Name);
                             Rectangle origin = new Rectangle(0, 0, texture.Width, texture.Height / 2);
 
-                            spriteBatch.Draw(texture, new Rectangle(relX * 32, (relY - 1) * 32, 32, 32), origin, Color.White);
+                            spriteBatch.Draw(texture, new Rectangle(relX * DataRepository.FIELDSIZE, (relY - 1) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), origin, Color.White);
                         }
                     }
                 }
@@ -415,16 +415,16 @@ namespace Tesneha
             //Charakter
             originChar = new Rectangle(Convert.ToInt32(Math.Truncate(DataRepository.playerGraphicXShift) * Funktionen.GetTextureByName("charakter").Width / 4), DataRepository.direction * Funktionen.GetTextureByName("charakter").Height / 4, Funktionen.GetTextureByName("charakter").Width / 4, Funktionen.GetTextureByName("charakter").Height / 8);
 
-            spriteBatch.Draw(Funktionen.GetTextureByName("charakter"), new Rectangle(x + 160, y + 128, 32, 32), originChar, Color.White);
+            spriteBatch.Draw(Funktionen.GetTextureByName("charakter"), new Rectangle(x + 160, y + 128, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), originChar, Color.White);
             
             //Zinne
             if (closeFields[5, 7].typ == Level.Feld.Typ.Mauer)
             {
-                spriteBatch.Draw(Funktionen.GetTextureByName("zinne"), new Rectangle(x + 160, y + 128, 32, 32), Color.White);
+                spriteBatch.Draw(Funktionen.GetTextureByName("zinne"), new Rectangle(x + 160, y + 128, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), Color.White);
             }
             if (closeFields[5, 7].typ == Level.Feld.Typ.Haus)
             {
-                spriteBatch.Draw(Funktionen.GetTextureByName("dach"), new Rectangle(x + 160, y + 128, 32, 32), Color.White);
+                spriteBatch.Draw(Funktionen.GetTextureByName("dach"), new Rectangle(x + 160, y + 128, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), Color.White);
             }
 
             foreach (FloatingText floatingText in floatingTexts)
@@ -596,8 +596,8 @@ namespace Tesneha
                     walked = true;
                     // Checks the next tile from the player's current tile. The player moves 4 px
                     // per key event, so crossing a tile takes 8 events.
-                    Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / 32, DataRepository.player.Y / 32 - 1].typ;
-                    if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / 32, DataRepository.player.Y / 32 - 1))
+                    Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / DataRepository.FIELDSIZE, DataRepository.player.Y / DataRepository.FIELDSIZE - 1].typ;
+                    if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / DataRepository.FIELDSIZE, DataRepository.player.Y / DataRepository.FIELDSIZE - 1))
                     {
                         DataRepository.player.Y -= 4;
                         // Floating texts move opposite to the player so they stay at their map
@@ -610,8 +610,8 @@ namespace Tesneha
                 {
                     DataRepository.direction = (int)DataRepository.Directions.DOWN;
                     walked = true;
-                    Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / 32, DataRepository.player.Y / 32 + 1].typ;
-                    if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / 32, DataRepository.player.Y / 32 + 1))
+                    Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / DataRepository.FIELDSIZE, DataRepository.player.Y / DataRepository.FIELDSIZE + 1].typ;
+                    if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / DataRepository.FIELDSIZE, DataRepository.player.Y / DataRepository.FIELDSIZE + 1))
                     {
                         DataRepository.player.Y += 4;
                         TranslateFloatingTexts(0, -4);
@@ -622,8 +622,8 @@ namespace Tesneha
                 {
                     DataRepository.direction = (int)DataRepository.Directions.RIGHT;
                     walked = true;
-                    Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / 32 + 1, DataRepository.player.Y / 32].typ;
-                    if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / 32 + 1, DataRepository.player.Y / 32))
+                    Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / DataRepository.FIELDSIZE + 1, DataRepository.player.Y / DataRepository.FIELDSIZE].typ;
+                    if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / DataRepository.FIELDSIZE + 1, DataRepository.player.Y / DataRepository.FIELDSIZE))
                     {
                         DataRepository.player.X += 4;
                         TranslateFloatingTexts(-4, 0);
@@ -634,8 +634,8 @@ namespace Tesneha
                 {
                     DataRepository.direction = (int)DataRepository.Directions.LEFT;
                     walked = true;
-                    Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / 32 - 1, DataRepository.player.Y / 32].typ;
-                    if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / 32 - 1, DataRepository.player.Y / 32))
+                    Level.Feld.Typ typ = DataRepository.level[DataRepository.player.X / DataRepository.FIELDSIZE - 1, DataRepository.player.Y / DataRepository.FIELDSIZE].typ;
+                    if (walkAbleFields.Contains(typ) && Funktionen.CanWalkOn(DataRepository.player.X / DataRepository.FIELDSIZE - 1, DataRepository.player.Y / DataRepository.FIELDSIZE))
                     {
                         DataRepository.player.X -= 4;
                         TranslateFloatingTexts(4, 0);
@@ -653,8 +653,8 @@ namespace Tesneha
                     DataRepository.currentMapName = feld.portal.mapName;
                     DataRepository.level.Load(feld.portal.mapName);
                     DataRepository.einheiten.Clear();
-                    DataRepository.player.X = feld.portal.x * 32;
-                    DataRepository.player.Y = feld.portal.y * 32;
+                    DataRepository.player.X = feld.portal.x * DataRepository.FIELDSIZE;
+                    DataRepository.player.Y = feld.portal.y * DataRepository.FIELDSIZE;
                 }
                 else if (feld.typ == Level.Feld.Typ.JumpRunPortal)
                 {
@@ -676,7 +676,7 @@ namespace Tesneha
                 }
                 // Each step moves the walk animation on by 1/8 frame. It wraps at 4, so one full
                 // cycle takes 32 steps.
-                if (walked) DataRepository.playerGraphicXShift += 0.125;
+                if (walked) DataRepository.playerGraphicXShift += DataRepository.PlayerGraphicXShiftPerFrame;
                 if (DataRepository.playerGraphicXShift >= 4)
                     DataRepository.playerGraphicXShift = 0;
             }
@@ -687,14 +687,14 @@ namespace Tesneha
             if (!Active) return;
             if (npcTextActive || npcMenuActive) return;
             MouseMoveHandler(e.MouseState);
-            int x = e.MouseState.X / 32;
-            int y = e.MouseState.Y / 32;
-            int xOnMap = DataRepository.player.X / 32;
-            int yOnMap = DataRepository.player.Y / 32;
+            int x = e.MouseState.X / DataRepository.FIELDSIZE;
+            int y = e.MouseState.Y / DataRepository.FIELDSIZE;
+            int xOnMap = DataRepository.player.X / DataRepository.FIELDSIZE;
+            int yOnMap = DataRepository.player.Y / DataRepository.FIELDSIZE;
             int xOnField = xOnMap - 5;
             int yOnField = yOnMap - 5;
             // Clicks outside the map area, such as on the text bar, are ignored.
-            if (x >= width / 32 || y >= height / 32)
+            if (x >= width / DataRepository.FIELDSIZE || y >= height / DataRepository.FIELDSIZE)
             {
                 //nicht auf dem feld genutzt
                 return;
@@ -702,8 +702,8 @@ namespace Tesneha
             if (e.MouseState.LeftButton == ButtonState.Pressed)
             {
                 //gehe auf den Pixel neben den man interagieren will - und falls man drauf steht "Spielerpixel"
-                int neighbourX = x + middleX - width / 32 / 2;
-                int neighbourY = y + middleY - height / 32 / 2;
+                int neighbourX = x + middleX - width / DataRepository.FIELDSIZE / 2;
+                int neighbourY = y + middleY - height / DataRepository.FIELDSIZE / 2;
                 if (DataRepository.level[neighbourX, neighbourY].typ == Level.Feld.Typ.NPC)
                 {
                     String text = DataRepository.level[neighbourX, neighbourY].npc.text;
@@ -772,7 +772,7 @@ namespace Tesneha
                 {
                     // A click on the player's own tile uses the area or self attack of the
                     // equipped weapon.
-                    if (neighbourX == DataRepository.player.X / 32 && neighbourY == DataRepository.player.Y / 32)
+                    if (neighbourX == DataRepository.player.X / DataRepository.FIELDSIZE && neighbourY == DataRepository.player.Y / DataRepository.FIELDSIZE)
                     {
                         //Rundattacke
                         Items.Waffe waffe = (Items.Waffe) Items.GetItemByID(DataRepository.ausgerüstetesItem);
@@ -801,7 +801,7 @@ namespace Tesneha
                                         DataRepository.player.Gold += temp.Gold;
                                         DataRepository.player.SkillPoints += temp.Skill;
                                     }
-                                    floatingTexts.Add(new FloatingText(relX*32 + this.x, relY*32+this.y - 64, leben.ToString(), Color.Red));
+                                    floatingTexts.Add(new FloatingText(relX*DataRepository.FIELDSIZE + this.x, relY*DataRepository.FIELDSIZE+this.y - 64, leben.ToString(), Color.Red));
                                     DataRepository.einheiten[i] = temp;
                                 }
                             }
@@ -866,7 +866,7 @@ namespace Tesneha
                                         DataRepository.player.SkillPoints += temp.Skill;
                                     }
                                     DataRepository.einheiten[i] = temp;
-                                    floatingTexts.Add(new FloatingText(relX * 32 + this.x, relY * 32 + this.y - 64, leben.ToString(), Color.Red));
+                                    floatingTexts.Add(new FloatingText(relX * DataRepository.FIELDSIZE + this.x, relY * DataRepository.FIELDSIZE + this.y - 64, leben.ToString(), Color.Red));
                                     // One hit per click, on the first unit found.
                                     break;
                                 }
@@ -886,10 +886,10 @@ namespace Tesneha
         private void MouseMoveHandler(object mouseState)
         {
             MouseState mouseStateL = (MouseState)mouseState;
-            int x = mouseStateL.X / 32;
-            int y = mouseStateL.Y / 32;
-            int xOnMap = DataRepository.player.X / 32;
-            int yOnMap = DataRepository.player.Y / 32;
+            int x = mouseStateL.X / DataRepository.FIELDSIZE;
+            int y = mouseStateL.Y / DataRepository.FIELDSIZE;
+            int xOnMap = DataRepository.player.X / DataRepository.FIELDSIZE;
+            int yOnMap = DataRepository.player.Y / DataRepository.FIELDSIZE;
             int xOnField = xOnMap - 5;
             int yOnField = yOnMap - 5;
             // Old hover tooltips (texts with a line break) are taken out after the loop, so the
@@ -1002,8 +1002,8 @@ namespace Tesneha
         private void UpdateEnemys()
         {
             double enemyFieldsPerUpdate = DataRepository.level.Spawn.MovingSpeed;
-            int posXOnMap = DataRepository.player.X / 32;
-            int posYOnMap = DataRepository.player.Y / 32;
+            int posXOnMap = DataRepository.player.X / DataRepository.FIELDSIZE;
+            int posYOnMap = DataRepository.player.Y / DataRepository.FIELDSIZE;
             for (int i = 0; i < DataRepository.einheiten.Count; i++)
             {
                 Einheit einheit = DataRepository.einheiten[i];

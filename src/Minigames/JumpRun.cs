@@ -50,8 +50,8 @@ namespace Tesneha.Minigames
             lvl.Load(levelName);
             // The start tile is turned into pixels. StartY is already one row above the '*'
             // marker, so the two-tile-tall player stands with feet on the marker row.
-            playerX = this.lvl.StartX * 32;
-            playerY = this.lvl.StartY * 32;
+            playerX = this.lvl.StartX * DataRepository.FIELDSIZE;
+            playerY = this.lvl.StartY * DataRepository.FIELDSIZE;
         }
 
         public void Activate()
@@ -84,8 +84,8 @@ namespace Tesneha.Minigames
         {
             // Fractional tile coordinates. Comparing them with the truncated values shows whether
             // the player is exactly aligned to the tile grid.
-            double playerXField = (double)playerX / (double)32;
-            double playerYField = (double)playerY / (double)32;
+            double playerXField = (double)playerX / DataRepository.FIELDSIZE;
+            double playerYField = playerY / DataRepository.FIELDSIZE;
 
             int xField = (int)Math.Truncate(playerXField);
             int yField = (int)Math.Truncate(playerYField);
@@ -276,8 +276,8 @@ namespace Tesneha.Minigames
             // repeated.
             if (!active)
                 return;
-            double playerXField = (double)playerX / (double)32;
-            double playerYField = (double)playerY / (double)32;
+            double playerXField = (double)playerX / DataRepository.FIELDSIZE;
+            double playerYField = playerY / DataRepository.FIELDSIZE;
 
             int xField = (int)Math.Truncate(playerXField);
             int yField = (int)Math.Truncate(playerYField);
@@ -290,14 +290,14 @@ namespace Tesneha.Minigames
             // on the player tile, so the shifts of -32 and -128 place that tile at the fixed
             // player rectangle at (160, 96). For example, with playerX = 70: 70 % 32 = 6, so
             // xIterator = -38.
-            int xIterator = -(this.playerX % 32) - 32;
-            int yIterator = -(int)Math.Truncate(playerY) % 32 - 128;
+            int xIterator = -(this.playerX % DataRepository.FIELDSIZE) - DataRepository.FIELDSIZE;
+            int yIterator = -(int)Math.Truncate(playerY) % DataRepository.FIELDSIZE - 128;
 
             for (int x = 0; x < draw.GetLength(0); x++)
             {
                 for (int y = 0; y < draw.GetLength(1); y++)
                 {
-                    Rectangle rect = new Rectangle(x * 32 + xIterator, y * 32 + yIterator, 32, 32);
+                    Rectangle rect = new Rectangle(x * DataRepository.FIELDSIZE + xIterator, y * DataRepository.FIELDSIZE + yIterator, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE);
 
                     switch (draw[x, y].Typ)
                     {
@@ -349,7 +349,7 @@ namespace Tesneha.Minigames
                             // The goal graphic is 2 tiles wide and 4 tall and rises 3 tiles above
                             // its marker tile. This rectangle is also the collision area Update
                             // tests.
-                            finalRect = new Rectangle(x * 32 + xIterator, (y - 3) * 32 + yIterator, 64, 128);
+                            finalRect = new Rectangle(x * DataRepository.FIELDSIZE + xIterator, (y - 3) * DataRepository.FIELDSIZE + yIterator, 64, 128);
                             spriteBatch.Draw(Funktionen.GetTextureByName("jumprun\\final"), finalRect, Color.White);
                             break;
                         default:
@@ -359,7 +359,7 @@ namespace Tesneha.Minigames
             }
 
             // The player is always drawn at this fixed screen spot, and the map scrolls around it.
-            Rectangle playerRect = new Rectangle(160, 96, 32, 64);
+            Rectangle playerRect = new Rectangle(160, 96, DataRepository.FIELDSIZE, 64);
 
             Rectangle sourceRect;
             if (action == Action.RunningLeft || action == Action.RunningRight)
