@@ -134,7 +134,7 @@ namespace Tesneha
             {
                 // Remaining cooldown is the timeout minus seconds since the last attack, rounded
                 // to one decimal; values below zero show as zero seconds.
-                double time = DataRepository.player.AttackTimeout - Convert.ToDouble((DateTime.Now - DataRepository.player.lastAttackingTime).TotalSeconds);
+                double time = DataRepository.player.AttackTimeout - (DateTime.Now - DataRepository.player.lastAttackingTime).TotalSeconds;
                 time = Math.Round(time, 1);
                 input = input.Replace("%atktime%", time < 0 ? "0 Sekunden" : time == 1 ? "1 Sekunde" : time + " Sekunden");
             }

@@ -185,7 +185,7 @@ namespace Tesneha
             // Map settings come first in the file, ending at a line that starts with a backslash;
             // everything before it is joined into one string. If no such line exists, Peek returns
             // -1 at the end and ReadLine returns null, so the loop never ends.
-            while (reader.Peek() != (int)'\\')
+            while (reader.Peek() != '\\')
             {
                 input += reader.ReadLine();
             }
@@ -280,8 +280,7 @@ namespace Tesneha
 
                 for (int i = 0; i < line.Length; i++)
                 {
-                    string tmpCharValue = line[i].ToString();
-                    switch (tmpCharValue)
+                    switch (line[i].ToString())
                     {
                         case ".":
                             _feldList[i] = new Feld(Feld.Typ.Gras);

@@ -324,13 +324,12 @@ namespace Tesneha
             {
                 foreach (Einheit einheit in DataRepository.einheiten)
                 {
-                    Einheit tempEinheit = einheit;
-                    int relX = (int) tempEinheit.X - xOnField;
-                    int relY = (int) tempEinheit.Y - yOnField;
+                    int relX = (int) einheit.X - xOnField;
+                    int relY = (int) einheit.Y - yOnField;
                     // Only units inside a 10 by 11 tile window around the player are drawn.
                     if (relX >= 0 && relX <= 9 && relY >= 0 && relY <= 10)
                     {
-                        Texture2D texture = Funktionen.GetTextureByName(tempEinheit.Name);
+                        Texture2D texture = Funktionen.GetTextureByName(einheit.Name);
                         Rectangle origin = new Rectangle(0, texture.Height / 2, texture.Width, texture.Height / 2);
 
                         spriteBatch.Draw(texture, new Rectangle(relX * DataRepository.FIELDSIZE, relY * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), origin, Color.White);
@@ -395,16 +394,15 @@ namespace Tesneha
             {
                 foreach (Einheit einheit in DataRepository.einheiten)
                 {
-                    Einheit tempEinheit = einheit;
-                    int relX = (int)tempEinheit.X - xOnField;
-                    int relY = (int)tempEinheit.Y - yOnField;
+                    int relX = (int)einheit.X - xOnField;
+                    int relY = (int)einheit.Y - yOnField;
                     if (relX >= 0 && relX <= 9 && relY >= 0 && relY <= 10)
                     {
                         //Feld oberhalb
 
-                        if (DataRepository.level[(int)tempEinheit.X, (int)tempEinheit.Y + 1].typ != Level.Feld.Typ.Mauer)
+                        if (DataRepository.level[(int)einheit.X, (int)einheit.Y + 1].typ != Level.Feld.Typ.Mauer)
                         {
-                            Texture2D texture = Funktionen.GetTextureByName(tempEinheit.Name);
+                            Texture2D texture = Funktionen.GetTextureByName(einheit.Name);
                             Rectangle origin = new Rectangle(0, 0, texture.Width, texture.Height / 2);
 
                             spriteBatch.Draw(texture, new Rectangle(relX * DataRepository.FIELDSIZE, (relY - 1) * DataRepository.FIELDSIZE, DataRepository.FIELDSIZE, DataRepository.FIELDSIZE), origin, Color.White);
@@ -713,7 +711,6 @@ namespace Tesneha
                     Level.Feld.Custom custom = DataRepository.level[neighbourX, neighbourY].custom;
                     if (custom.Execution == Level.Feld.Custom.ExecutionType.Click)
                     {
-                        custom = DataRepository.level[neighbourX, neighbourY].custom;
                         Events.RaiseOnScriptExecRequestEvent(new Events.ScriptExecRequestEventArgs(custom.Script));
                     }
                 }
@@ -727,15 +724,14 @@ namespace Tesneha
                         IDictionary<int, int> itemCount = new Dictionary<int, int>();
                         IList<int> itemIDs = new List<int>();
                         foreach (int item in chest.Items) {
-                            int tempItem = item;
-                            DataRepository.player.AddItem(tempItem);
+                            DataRepository.player.AddItem(item);
                             // Counts each item id so the message can say "2 Trank" rather than
                             // naming it twice.
-                            if (itemIDs.Contains(tempItem)) itemCount[tempItem]++;
+                            if (itemIDs.Contains(item)) itemCount[item]++;
                             else
                             {
-                                itemCount.Add(tempItem,1);
-                                itemIDs.Add(tempItem);
+                                itemCount.Add(item,1);
+                                itemIDs.Add(item);
                             }
                         }
                         String text = "Du hast ";
@@ -883,11 +879,10 @@ namespace Tesneha
             MouseMoveHandler(e.MouseState);
         }
 
-        private void MouseMoveHandler(object mouseState)
+        private void MouseMoveHandler(MouseState mouseState)
         {
-            MouseState mouseStateL = (MouseState)mouseState;
-            int x = mouseStateL.X / DataRepository.FIELDSIZE;
-            int y = mouseStateL.Y / DataRepository.FIELDSIZE;
+            int x = mouseState.X / DataRepository.FIELDSIZE;
+            int y = mouseState.Y / DataRepository.FIELDSIZE;
             int xOnMap = DataRepository.player.X / DataRepository.FIELDSIZE;
             int yOnMap = DataRepository.player.Y / DataRepository.FIELDSIZE;
             int xOnField = xOnMap - 5;
@@ -895,24 +890,21 @@ namespace Tesneha
             // Old hover tooltips (texts with a line break) are taken out after the loop, so the
             // list is not changed while it is being read.
             IList<FloatingText> textsToExpire = new List<FloatingText>();
-            foreach (FloatingText tempFloatingText in floatingTexts)
+            foreach (FloatingText ft in floatingTexts)
             {
-                FloatingText ft = tempFloatingText;
                 if (ft.Text.Contains("\n")) textsToExpire.Add(ft);
             }
-            foreach (Einheit tempEinheit in DataRepository.einheiten)
+            foreach (Einheit einheit in DataRepository.einheiten)
             {
-                Einheit einheit = tempEinheit;
                 int relX = (int)einheit.X - xOnField;
                 int relY = (int)einheit.Y - yOnField;
                 // Hovering over either half of the unit shows its tooltip.
                 if ((x == relX && y == relY) || (x == relX && y == relY - 1))
                 {
-                    floatingTexts.Add(new FloatingText(mouseStateL.X, mouseStateL.Y - 72, einheit.Name + ":\n  Leben: " + einheit.Leben + "/" + Funktionen.GetMaxLifeByLevel(einheit.Level) + "\n  Level: " + einheit.Level, Color.Black, DateTime.Now.AddSeconds(2)));
+                    floatingTexts.Add(new FloatingText(mouseState.X, mouseState.Y - 72, einheit.Name + ":\n  Leben: " + einheit.Leben + "/" + Funktionen.GetMaxLifeByLevel(einheit.Level) + "\n  Level: " + einheit.Level, Color.Black, DateTime.Now.AddSeconds(2)));
                 }
             }
-            foreach (FloatingText tempFloatingText in textsToExpire) {
-                FloatingText ft = tempFloatingText;
+            foreach (FloatingText ft in textsToExpire) {
                 floatingTexts.Remove(ft);
             }
         }
@@ -954,11 +946,6 @@ namespace Tesneha
             Einheit spawnedEnemy = new Einheit(newEnemy.ID, newEnemy.Name, DataRepository.rand.Next(DataRepository.level.Spawn.LevelMin, DataRepository.level.Spawn.LevelMax + 1), 0, 0, newEnemy.Attacken, newEnemy.Gold, newEnemy.EXP, newEnemy.Skill);
             return spawnedEnemy;
         }
-        private void SpawnEnemy(Object enemy)
-        {
-            SpawnEnemy((Einheit)enemy);
-        }
-
         private void SpawnEnemy(Einheit enemy)
         {
             // Up to three random tries. A blocked tile uses the first clear tile in the 7 by 7
@@ -1064,13 +1051,11 @@ namespace Tesneha
             IList<Einheit> toDelete = new List<Einheit>();
             foreach (Einheit einheit in DataRepository.einheiten)
             {
-                Einheit tempEinheit = einheit;
-                if (tempEinheit.Leben <= 0) toDelete.Add(tempEinheit);
+                if (einheit.Leben <= 0) toDelete.Add(einheit);
             }
             foreach (Einheit einheit in toDelete)
             {
-                Einheit tempEinheit = einheit;
-                DataRepository.einheiten.Remove(tempEinheit);
+                DataRepository.einheiten.Remove(einheit);
             }
 
         }

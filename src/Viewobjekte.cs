@@ -86,19 +86,17 @@ namespace Tesneha
 
                 foreach (int id in playeritems)
                 {
-                    int type = id;
-                    if (Items.GetItemByID(type).Typ != typ)
+                    if (Items.GetItemByID(id).Typ != typ)
                     {
-                        toRemove.Add(type);
+                        toRemove.Add(id);
                     }
                 }
 
                 foreach (int rID in toRemove)
                 {
-                    int type = rID;
                     // Remove takes out only the first match per call, but toRemove holds one entry
                     // per occurrence, so every copy of a wrong-typed ID goes.
-                    playeritems.Remove(type);
+                    playeritems.Remove(rID);
                 }
             }
 
@@ -314,9 +312,7 @@ namespace Tesneha
                     {
                         // Copies the player's items so the type filter below never changes the
                         // player's own list.
-                        int[] tmp = new int[DataRepository.player.GetItems().Count];
-                        DataRepository.player.GetItems().CopyTo(tmp, 0);
-                        playeritems = new List<int>(tmp);
+                        playeritems = new List<int>(DataRepository.player.GetItems());
                     }
 
 
@@ -326,17 +322,15 @@ namespace Tesneha
 
                         foreach (int id in playeritems)
                         {
-                            int type = id;
-                            if (Items.GetItemByID(type).Typ != typ)
+                            if (Items.GetItemByID(id).Typ != typ)
                             {
-                                toRemove.Add(type);
+                                toRemove.Add(id);
                             }
                         }
 
                         foreach (int rID in toRemove)
                         {
-                            int type = rID;
-                            playeritems.Remove(type);
+                            playeritems.Remove(rID);
                         }
                     }
 

@@ -54,8 +54,7 @@ namespace Tesneha
             this.scrollThrough = scrollThrough;
             // The text is split on '\n', so an empty variable still yields one empty entry and the
             // list is never empty.
-            String txt = Funktionen.ReplaceVars("%waffen%");
-            this.texte = txt.Split('\n');
+            this.texte = Funktionen.ReplaceVars("%waffen%").Split('\n');
 
             Events.OnKeyDown += new Events.KeyEventHandler(OnKeyDown);
             Events.OnKeyUp += new Events.KeyEventHandler(OnKeyUp);
@@ -110,8 +109,7 @@ namespace Tesneha
         {
             // Reloaded on every frame so newly gained or lost weapons show up without rebuilding
             // the menu.
-            String txt = Funktionen.ReplaceVars("%waffen%");
-            this.texte = txt.Split('\n');
+            this.texte = Funktionen.ReplaceVars("%waffen%").Split('\n');
             if (selectedIndex >= texte.Length)
                 selectedIndex = texte.Length - 1;
 

@@ -284,7 +284,7 @@ namespace Tesneha.Minigames
 
             // The visible area is 12 by 15 tiles around the player. Tiles outside the level come
             // back as stone.
-            Level.Feld[,] draw = lvl.Felder((int)Math.Truncate(playerXField), 12, (int)Math.Truncate(playerYField), 15);
+            Level.Feld[,] draw = lvl.Felder(xField, 12, yField, 15);
 
             // The offsets scroll the map smoothly by the sub-tile pixel position. Felder centers
             // on the player tile, so the shifts of -32 and -128 place that tile at the fixed
