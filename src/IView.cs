@@ -32,7 +32,7 @@ namespace Tesneha
         /// </summary>
         void Disactivate();
         /// <summary>
-        /// "F¤rkerlback" für ein erneubares Zeichnen
+        /// Callback für ein erneutes Zeichnen
         /// </summary>
         /// <param name="spriteBatch"></param>
         void Draw(SpriteBatch spriteBatch);

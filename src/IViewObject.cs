@@ -9,7 +9,7 @@ namespace Tesneha
     public interface IViewObject
     {
         /// <summary>
-        /// "F¤rkerlback" für ein erneubares Zeichnen
+        /// Callback für ein erneutes Zeichnen
         /// </summary>
         /// <param name="spriteBatch"></param>
         void Draw(SpriteBatch spriteBatch);

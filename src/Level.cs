@@ -768,7 +768,7 @@ namespace Tesneha
 
                 private int gold;
                 /// <summary>
-                /// Konstruktor einer Stuhle
+                /// Konstruktor einer Truhe
                 /// </summary>
                 /// <param name="items">Items in der Chest</param>
                 /// <param name="gold">Geld in der Chest</param>
@@ -832,23 +832,23 @@ namespace Tesneha
 
                 private string script;
                 /// <summary>
-                /// Python-Skript des Themenfeldes
+                /// Skript des Custom-Feldes
                 /// </summary>
                 public string Script { get { return script; } }
 
                 private ExecutionType exec;
 
                 /// <summary>
-                /// Gibt den Schlauch-Skript-Ausführungstyp wieder.
+                /// Gibt den Skript-Ausführungstyp wieder.
                 /// </summary>
                 public ExecutionType Execution { get { return exec; } }
 
                 /// <summary>
                 /// Konstruktor
                 /// </summary>
-                /// <param name="texture">Textur-Typ. Unter Resources/Textures/Customs findet man die verfügbaren Texturennamen</param>
+                /// <param name="texture">Textur-Typ. Die verfügbaren Texturnamen lädt script/start.txt</param>
                 /// <param name="solid">Fixiert das Feld</param>
-                /// <param name="script">Python-Skript</param>
+                /// <param name="script">Skript</param>
                 public Custom(string texture, bool solid, string script, ExecutionType execution, Color color)
                 {
                     this.texName = texture;

@@ -73,7 +73,7 @@ namespace Tesneha
                     break;
 
                 case "Zurück":
-                    //zurück ziehen in der ViewEngine-History
+                    //zurück ziehen in der History der ViewCollection
                     DataRepository.views.GoBackInHistory();
                     break;
 
